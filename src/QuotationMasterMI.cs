@@ -1,0 +1,79 @@
+using System;
+using System.Data;
+using Bralerio.Shared.DataAccess;
+using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF;
+
+namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
+{
+	/// <summary>
+	/// Summary description for QuotationMasterMI.
+	/// </summary>
+	public class QuotationMasterMI : IMIDEPreSaleDALMI
+	{
+		#region Object Declaration Part
+		private DataLib dataLib = null;
+		#endregion
+		
+		#region Constructor
+		/// <summary>
+		/// With this constructor dataLib stays null, and every method below fails until the other
+		/// constructor is used.
+		/// </summary>
+		public QuotationMasterMI()
+		{
+		}
+		public QuotationMasterMI(DataLib dataLibrary)
+		{
+			dataLib = dataLibrary;
+		}
+		#endregion
+		
+		#region GetData
+		/// <summary>
+		/// No try/finally wrapper here; exceptions from Quotation reach the caller unchanged.
+		/// </summary>
+		public DataTable GetData()			
+		{
+			Quotation quotation = new Quotation(dataLib);
+			return(quotation.GetData());
+		}
+		#endregion
+		
+		#region GetMasterRow
+		public DataRow GetMasterRow(object quotationID)			
+		{
+			Quotation quotation = new Quotation(dataLib);
+			return(quotation.GetMasterRow(quotationID));
+		}
+		#endregion
+		
+		#region GetDetailData
+		/// <summary>
+		/// Unlike QuotationMaster, this takes no scenario ID and passes the object straight on, so
+		/// a DBParameters with IsCalledFrom can reach the fund queries.
+		/// </summary>
+		public DataSet GetDetailData(object quotationID)
+		{
+			Quotation quotation = new Quotation(dataLib);
+			return(quotation.GetDetailData(quotationID));
+		}
+		#endregion
+		
+		#region SaveMasterDetail
+		public int SaveMasterDetail(DataRow quotationRow, DataSet quotationDetailData)
+		{
+			Quotation quotation = new Quotation(dataLib);
+			return(quotation.SaveMasterDetail(quotationRow,
+				quotationDetailData));
+		}
+		#endregion
+
+		#region DeleteMasterDetail
+		public bool DeleteMasterDetail(object quotationID)			
+		{
+			Quotation quotation = new Quotation(dataLib);
+			return(quotation.DeleteMasterDetail(quotationID));
+		}
+		#endregion
+	}// End of MIMF class
+}// end of namespace

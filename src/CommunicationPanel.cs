@@ -3,14 +3,11 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using Bralerio.Shared.DataAccess;
-using Bralerio.Shared.CommonLibrary.Constants;
 using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF.DEPreSale;
 using Bralerio.Shared;
 using Bralerio.Shared.VMGold;
 using Bralerio.AppServices.DataAccess.IDAL;
 using Bralerio.AppServices.Exception;
-using Bralerio.Shared.VMGold.Common;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {

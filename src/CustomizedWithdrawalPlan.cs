@@ -8,9 +8,6 @@ using Bralerio.AppServices.Exception;
 
 
 using Bralerio.Shared.VMGold;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.DEMasterDetailExtended;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.DEMasterDetail;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF.Miscellaneous;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 

@@ -2,8 +2,6 @@ using System;
 
 using Bralerio.Shared.DataAccess;
 using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.DEMasterDetailExtended;
-using Bralerio.Shared.VMGold.Common;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {

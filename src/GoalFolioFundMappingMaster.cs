@@ -45,10 +45,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public int SaveUltraTarangPlanMast(DataRow quotationRow, DataSet quotationDetailData)
         {
-            GoalFolioFundMapping objGoalFolioFundMapping = null;
+            GoalBasePlanning objGoalFolioFundMapping = null;
             try
             {
-                objGoalFolioFundMapping = new GoalFolioFundMapping(dataLibrary);
+                objGoalFolioFundMapping = new GoalBasePlanning(dataLibrary);
 
                 return objGoalFolioFundMapping.SaveUltraTarangPlanMast(quotationRow, quotationDetailData);
             }
@@ -63,10 +63,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         }
         public DataSet GetUltraDetailData(object quotationID)
         {
-            GoalFolioFundMapping objGoalFolioFundMapping = null;
+            GoalBasePlanning objGoalFolioFundMapping = null;
             try
             {
-                objGoalFolioFundMapping = new GoalFolioFundMapping(dataLibrary);
+                objGoalFolioFundMapping = new GoalBasePlanning(dataLibrary);
 
                 return objGoalFolioFundMapping.GetUltraDetailData(quotationID);
             }
@@ -88,10 +88,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public DataSet GetDetailDataCS(object quotationID, int scenID)
         {
-            GoalFolioFundMapping objGoalFolioFundMapping = null;
+            GoalBasePlanning objGoalFolioFundMapping = null;
             try
             {
-                objGoalFolioFundMapping = new GoalFolioFundMapping(dataLibrary);
+                objGoalFolioFundMapping = new GoalBasePlanning(dataLibrary);
                 return objGoalFolioFundMapping.GetDetailDataCS(quotationID,scenID);
             }
             catch
@@ -129,10 +129,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public int SaveUserRiskProfileDetail(object MembID, int RiskID)
         {
-            GoalFolioFundMapping objGoalFolioFundMapping = null;
+            GoalBasePlanning objGoalFolioFundMapping = null;
             try
             {
-                objGoalFolioFundMapping = new GoalFolioFundMapping(dataLibrary);
+                objGoalFolioFundMapping = new GoalBasePlanning(dataLibrary);
                 return objGoalFolioFundMapping.SaveUserRiskProfileDetail(MembID, RiskID);
             }
             catch

@@ -8,10 +8,10 @@ using Bralerio.Shared.VMGold;
 using Bralerio.Shared.DataAccess;
 
 using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.DEMasterDetail;
 
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {
+	using Exception = System.Exception;
 
 	/// <summary>
 	/// DAL for Quotation

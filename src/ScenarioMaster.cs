@@ -10,7 +10,6 @@ using Bralerio.Shared.VMGold;
 
 using SQLDAL = System.Data.SqlClient;
 using Bralerio.AppServices.DataAccess.IDAL.VMGold;
-using Bralerio.AppServices.DataAccess.IDAL.VMGold.MF.DEPreSale;
 
 #endregion 
 

@@ -129,8 +129,8 @@ BEGIN
     INSERT INTO dbo.UMPSQuotMast (QuotNumb, QuotDate, CustName, QuotType, ModiBy)
     VALUES (quotationnumber, quotationdate, customername, quottype, userid) RETURNING QuotID INTO quotationid;
   ELSE
-    UPDATE dbo.UMPSQuotMast m SET QuotNumb = quotationnumber, QuotDate = quotationdate, CustName = customername,
-      QuotType = quottype, ModiBy = userid WHERE m.QuotID = quotationid;
+    UPDATE dbo.UMPSQuotMast m SET QuotNumb = $1, QuotDate = $2, CustName = $3, QuotType = $4, ModiBy = $6
+    WHERE m.QuotID = quotationid;
   END IF;
 END $$;
 

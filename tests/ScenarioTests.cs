@@ -91,5 +91,21 @@ namespace Backend.Tests
 			Assert.Equal(System.DBNull.Value, master.GetMasterRow(id)["ScenID"]);
 			Assert.Equal(0, master.GetDetailData(id).Tables["PerformanceData"].Rows.Count);
 		}
+
+		[Fact]
+		public void DeleteOfAScenarioInUseIsRefusedWithTheDatabaseMessage()
+		{
+			int id = SaveNew(master, StandIn.Unique("Used "));
+			QuotationMaster quotations = new QuotationMaster(StandIn.NewDataLib());
+			DataRow quotation = quotations.GetMasterRow(0);
+			quotation["QuotNumb"] = StandIn.Unique("Q");
+			quotation["ScenID"] = id;
+			quotations.SaveMasterDetail(quotation, quotations.GetDetailData(0, 0));
+
+			AppException refused = Assert.Throws<AppException>(() => master.DeleteMasterDetail(id));
+
+			Assert.Contains("used", refused.Message);
+			Assert.Equal(id, master.GetMasterRow(id)["ScenID"]);
+		}
 	}
 }

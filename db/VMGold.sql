@@ -77,7 +77,8 @@ CREATE FUNCTION dbo.spScenarioDelete(scenarioid integer, INOUT message text)
 LANGUAGE plpgsql AS $$
 BEGIN
   message := '';
-  IF EXISTS (SELECT 1 FROM dbo.UMPSQuotDeta q WHERE q.ScenID = scenarioid) THEN
+  IF EXISTS (SELECT ScenID FROM dbo.UMPSQuotDeta WHERE ScenID = $1 UNION SELECT ScenID FROM dbo.UMFRQuotDeta
+             WHERE ScenID = $1 UNION SELECT ScenID FROM dbo.UMMPDQuotDeta WHERE ScenID = $1) THEN
     message := 'The scenario is used by a quotation and cannot be deleted.';
   ELSE
     DELETE FROM dbo.UMScenMast m WHERE m.ScenID = scenarioid;
@@ -220,6 +221,165 @@ RETURNS void LANGUAGE sql AS $$
   DELETE FROM dbo.UMPSRecoFund WHERE RecoID = $1;
 $$;
 
+-- ULIP quotations (type 2) -----------------------------------------------------------------------
+CREATE TABLE dbo.UMRideType (RideType serial PRIMARY KEY, RideDesc text);
+CREATE TABLE dbo.UMFRQuotDeta (
+  QuotID integer PRIMARY KEY REFERENCES dbo.UMPSQuotMast ON DELETE CASCADE, Dob timestamp, Age integer,
+  ModeOfPaym integer, Term integer, InveTerm integer, InstAmou integer, EquiEntrLoad numeric,
+  BalaEntrLoad numeric, DebtEntrLoad numeric, InsuComp integer, InsuProd text, SumAssu integer,
+  Premium integer, RiskCovePC numeric, RiskCoverGrowPC numeric, IsGrowComp numeric, ApplyRiskGrowAt integer,
+  ScenID integer, IsCovePage numeric, IsInveLoadBrea numeric, IsMarkScen numeric, IsInsuBeni numeric,
+  IsFundReco numeric, IsGraph numeric);
+CREATE TABLE dbo.UMFRRider (
+  RideID serial PRIMARY KEY, QuotID integer REFERENCES dbo.UMPSQuotMast ON DELETE CASCADE,
+  RideType integer, RideSum integer, YearUpto integer);
+CREATE TABLE dbo.UMFRCashFlow (
+  CashID serial PRIMARY KEY, QuotID integer REFERENCES dbo.UMPSQuotMast ON DELETE CASCADE,
+  CashYear integer, Amount integer);
+
+-- quottype alone: the list of that type; with a quotation ID and single = 1: that quotation's row.
+CREATE FUNCTION dbo.spFRUlipQuotationListGet(quottype integer, quotationid integer DEFAULT NULL, single integer DEFAULT 0)
+RETURNS TABLE ("QuotID" integer, "QuotNumb" text, "QuotDate" timestamp, "CustName" text, "ModiBy" integer,
+  "Dob" timestamp, "Age" integer, "ModeOfPaym" integer, "Term" integer, "InveTerm" integer, "InstAmou" integer,
+  "EquiEntrLoad" numeric, "BalaEntrLoad" numeric, "DebtEntrLoad" numeric, "InsuComp" integer, "InsuProd" text,
+  "SumAssu" integer, "Premium" integer, "RiskCovePC" numeric, "RiskCoverGrowPC" numeric, "IsGrowComp" numeric,
+  "ApplyRiskGrowAt" integer, "ScenID" integer, "IsCovePage" numeric, "IsInveLoadBrea" numeric,
+  "IsMarkScen" numeric, "IsInsuBeni" numeric, "IsFundReco" numeric, "IsGraph" numeric)
+LANGUAGE sql AS $$
+  SELECT m.QuotID, m.QuotNumb, m.QuotDate, m.CustName, m.ModiBy, d.Dob, d.Age, d.ModeOfPaym, d.Term, d.InveTerm,
+    d.InstAmou, d.EquiEntrLoad, d.BalaEntrLoad, d.DebtEntrLoad, d.InsuComp, d.InsuProd, d.SumAssu, d.Premium,
+    d.RiskCovePC, d.RiskCoverGrowPC, d.IsGrowComp, d.ApplyRiskGrowAt, d.ScenID, d.IsCovePage, d.IsInveLoadBrea,
+    d.IsMarkScen, d.IsInsuBeni, d.IsFundReco, d.IsGraph
+  FROM dbo.UMPSQuotMast m LEFT JOIN dbo.UMFRQuotDeta d ON d.QuotID = m.QuotID
+  WHERE m.QuotType = $1 AND ($3 <> 1 OR m.QuotID = $2) ORDER BY m.QuotID;
+$$;
+
+CREATE FUNCTION dbo.spFRULIPQuotDetaSave(quotationid integer, dob timestamp, age integer, modeofpaym integer,
+  term integer, inveterm integer, instamt integer, equientrload numeric, balaentrload numeric,
+  debtentrload numeric, insucomp integer, insuprod text, sumassu integer, premium integer, riskcovepc numeric,
+  riskcovergrowpc numeric, isgrowcomp numeric, applyriskgrowat integer, scenid integer, iscovepage numeric,
+  isinveloadbrea numeric, ismarkscen numeric, isinsubeni numeric, isfundreco numeric, isgraph numeric)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMFRQuotDeta VALUES ($1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15, $16,
+    $17, $18, $19, $20, $21, $22, $23, $24, $25)
+  ON CONFLICT (QuotID) DO UPDATE SET Dob = $2, Age = $3, ModeOfPaym = $4, Term = $5, InveTerm = $6, InstAmou = $7,
+    EquiEntrLoad = $8, BalaEntrLoad = $9, DebtEntrLoad = $10, InsuComp = $11, InsuProd = $12, SumAssu = $13,
+    Premium = $14, RiskCovePC = $15, RiskCoverGrowPC = $16, IsGrowComp = $17, ApplyRiskGrowAt = $18, ScenID = $19,
+    IsCovePage = $20, IsInveLoadBrea = $21, IsMarkScen = $22, IsInsuBeni = $23, IsFundReco = $24, IsGraph = $25;
+$$;
+
+-- A new quotation (isnew = 1) gets one blank row per rider type to fill in.
+CREATE FUNCTION dbo.spFRUlipRidersGet(quotationid integer, isnew integer DEFAULT 0)
+RETURNS TABLE ("RideID" integer, "RideType" integer, "RideDesc" text, "Sum" integer, "Year Upto" integer)
+LANGUAGE sql AS $$
+  SELECT NULL::integer, t.RideType, t.RideDesc, NULL::integer, NULL::integer FROM dbo.UMRideType t WHERE $2 = 1
+  UNION ALL
+  SELECT r.RideID, r.RideType, t.RideDesc, r.RideSum, r.YearUpto
+  FROM dbo.UMFRRider r LEFT JOIN dbo.UMRideType t ON t.RideType = r.RideType WHERE $2 <> 1 AND r.QuotID = $1
+  ORDER BY 2, 1;
+$$;
+
+CREATE FUNCTION dbo.spFRUlipRidersSave(quotationid integer, ridertype integer, ridersum integer, yearupto integer,
+  rideid integer)
+RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+  IF rideid IS NULL THEN
+    INSERT INTO dbo.UMFRRider (QuotID, RideType, RideSum, YearUpto) VALUES ($1, $2, $3, $4);
+  ELSE
+    UPDATE dbo.UMFRRider r SET RideType = $2, RideSum = $3, YearUpto = $4 WHERE r.RideID = $5;
+  END IF;
+END $$;
+
+CREATE FUNCTION dbo.spFRUlipCashFlowGet(quotationid integer)
+RETURNS TABLE ("CashID" integer, "QuotID" integer, "CashYear" integer, "Amount" integer, "RowStatus" integer)
+LANGUAGE sql AS $$
+  SELECT CashID, QuotID, CashYear, Amount, 4 FROM dbo.UMFRCashFlow WHERE QuotID = $1 ORDER BY CashYear, CashID;
+$$;
+
+CREATE FUNCTION dbo.spFRUlipCashFlowSave(cashid integer, quotationid integer, cashyear integer, amount integer)
+RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+  IF coalesce(cashid, 0) = 0 THEN
+    INSERT INTO dbo.UMFRCashFlow (QuotID, CashYear, Amount) VALUES ($2, $3, $4);
+  ELSE
+    UPDATE dbo.UMFRCashFlow c SET CashYear = $3, Amount = $4 WHERE c.CashID = $1;
+  END IF;
+END $$;
+
+CREATE FUNCTION dbo.spCashFlowDelete(cashid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMFRCashFlow WHERE CashID = $1;
+$$;
+
+-- Dreams plan quotations (type 3) ----------------------------------------------------------------
+CREATE TABLE dbo.UMMPDQuotDeta (
+  QuotID integer PRIMARY KEY REFERENCES dbo.UMPSQuotMast ON DELETE CASCADE, Dob timestamp, Age integer,
+  ModeOfPaym integer, ScenID integer, EquiEntrLoad numeric, BalaEntrLoad numeric, DebtEntrLoad numeric,
+  IsCovePage numeric, IsObjePage numeric, IsMarkScen numeric, IsBeniOver numeric, IsWithPlan numeric,
+  IsFundReco numeric, MembID integer);
+CREATE TABLE dbo.UMMPDObje (
+  QuotDetaID serial PRIMARY KEY, QuotID integer REFERENCES dbo.UMPSQuotMast ON DELETE CASCADE, SrNo integer,
+  ObjeID integer, YearFrom integer, YearTo integer, PresValu numeric, Inflation numeric, FutuValu numeric,
+  AnnuSIP numeric, ChilName text, ChilAge integer, ChilGend text, ObjeYearFrom integer, ObjeYearTo integer);
+
+-- No ID: the list of dreams plan quotations; an ID: that quotation's row.
+CREATE FUNCTION dbo.spMagiPlanDreamzGet(quotationid integer DEFAULT NULL)
+RETURNS TABLE ("QuotID" integer, "QuotNumb" text, "QuotDate" timestamp, "CustName" text, "ModiBy" integer,
+  "Dob" timestamp, "Age" integer, "ModeOfPaym" integer, "ScenID" integer, "EquiEntrLoad" numeric,
+  "BalaEntrLoad" numeric, "DebtEntrLoad" numeric, "IsCovePage" numeric, "IsObjePage" numeric,
+  "IsMarkScen" numeric, "IsBeniOver" numeric, "IsWithPlan" numeric, "IsFundReco" numeric, "MembID" integer)
+LANGUAGE sql AS $$
+  SELECT m.QuotID, m.QuotNumb, m.QuotDate, m.CustName, m.ModiBy, d.Dob, d.Age, d.ModeOfPaym, d.ScenID,
+    d.EquiEntrLoad, d.BalaEntrLoad, d.DebtEntrLoad, d.IsCovePage, d.IsObjePage, d.IsMarkScen, d.IsBeniOver,
+    d.IsWithPlan, d.IsFundReco, d.MembID
+  FROM dbo.UMPSQuotMast m LEFT JOIN dbo.UMMPDQuotDeta d ON d.QuotID = m.QuotID
+  WHERE m.QuotType = 3 AND ($1 IS NULL OR m.QuotID = $1) ORDER BY m.QuotID;
+$$;
+
+CREATE FUNCTION dbo.spMagicPlanDreamzSave(quotationid integer, dob timestamp, age integer, modeofpaym integer,
+  scenid integer, equientrload numeric, balaentrload numeric, debtentrload numeric, iscovepage numeric,
+  isobjepage numeric, ismarkscen numeric, isbeniover numeric, iswithplan numeric, isfundreco numeric,
+  membid integer)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMMPDQuotDeta VALUES ($1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15)
+  ON CONFLICT (QuotID) DO UPDATE SET Dob = $2, Age = $3, ModeOfPaym = $4, ScenID = $5, EquiEntrLoad = $6,
+    BalaEntrLoad = $7, DebtEntrLoad = $8, IsCovePage = $9, IsObjePage = $10, IsMarkScen = $11, IsBeniOver = $12,
+    IsWithPlan = $13, IsFundReco = $14, MembID = $15;
+$$;
+
+CREATE FUNCTION dbo.spMagiPlanDreamzGetData(quotationid integer)
+RETURNS TABLE ("quotDetaID" integer, "QuotID" integer, "srno" integer, "objeID" integer, "yearFrom" integer,
+  "yearTo" integer, "presValu" numeric, "inflation" numeric, "futuValu" numeric, "annuSIP" numeric,
+  "chilName" text, "chilAge" integer, "chilGend" text, "RowStatus" integer)
+LANGUAGE sql AS $$
+  SELECT QuotDetaID, QuotID, SrNo, ObjeID, YearFrom, YearTo, PresValu, Inflation, FutuValu, AnnuSIP, ChilName,
+    ChilAge, ChilGend, 4
+  FROM dbo.UMMPDObje WHERE QuotID = $1 ORDER BY SrNo, QuotDetaID;
+$$;
+
+CREATE FUNCTION dbo.spMagiPlanDreamzSaveDeta(quotdetaid integer, qquotid integer, srno integer, objeid integer,
+  yearfrom integer, yearto integer, presvalu numeric, inflation numeric, futuvalu numeric, annusip numeric,
+  chilname text, chilage integer, chilgend text, objeyearfrom integer, objeyearto integer)
+RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+  IF coalesce(quotdetaid, 0) = 0 THEN
+    INSERT INTO dbo.UMMPDObje (QuotID, SrNo, ObjeID, YearFrom, YearTo, PresValu, Inflation, FutuValu, AnnuSIP,
+      ChilName, ChilAge, ChilGend, ObjeYearFrom, ObjeYearTo)
+    VALUES ($2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15);
+  ELSE
+    UPDATE dbo.UMMPDObje o SET SrNo = $3, ObjeID = $4, YearFrom = $5, YearTo = $6, PresValu = $7, Inflation = $8,
+      FutuValu = $9, AnnuSIP = $10, ChilName = $11, ChilAge = $12, ChilGend = $13, ObjeYearFrom = $14,
+      ObjeYearTo = $15
+    WHERE o.QuotDetaID = $1;
+  END IF;
+END $$;
+
+-- Deletes one objective row of a dreams plan quotation.
+CREATE FUNCTION dbo.spMagicPlanDreamzDelete(quotdetaid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMMPDObje WHERE QuotDetaID = $1;
+$$;
+
 -- Seed rows of reference data that no job of the layer writes ----------------------------------
 INSERT INTO dbo.UMRiskAppe (RiskAppeDesc, Equity, Balanced, Debt) VALUES
   ('Conservative', 20, 30, 50), ('Moderate', 50, 30, 20), ('Aggressive', 80, 10, 10);
@@ -227,3 +387,4 @@ INSERT INTO dbo.UMFund (FundName, FundCate) VALUES
   ('Growth Equity Fund', 1), ('Bluechip Equity Fund', 1), ('Tax Saver Equity Fund', 1),
   ('Income Debt Fund', 2), ('Gilt Debt Fund', 2), ('Liquid Debt Fund', 2),
   ('Balanced Advantage Fund', 3), ('Hybrid Equity Fund', 3), ('Monthly Income Fund', 3);
+INSERT INTO dbo.UMRideType (RideDesc) VALUES ('Accidental death benefit'), ('Critical illness'), ('Waiver of premium');

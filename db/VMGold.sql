@@ -380,6 +380,78 @@ RETURNS void LANGUAGE sql AS $$
   DELETE FROM dbo.UMMPDObje WHERE QuotDetaID = $1;
 $$;
 
+-- Insurance counsellor profiles ------------------------------------------------------------------
+CREATE TABLE dbo.UXCounMast (
+  ProfNumb serial PRIMARY KEY, ProfID text, ProfDate timestamp, Name text, BirtDate timestamp, DateGenu boolean,
+  SuppYear integer, AnnuTakeHome numeric, BasiExpe integer, LifeStylExpe integer, RunnCred integer,
+  EmerExpe integer, FinaExpe integer, MediProt integer, AcciProt integer, PensProv integer, ExisInsu integer,
+  InteRate numeric, InflRate numeric, EducInflRate numeric);
+CREATE TABLE dbo.UXCounDeta (
+  CounDetaID serial PRIMARY KEY, ProfNumb integer REFERENCES dbo.UXCounMast ON DELETE CASCADE,
+  DataType text, Description text, YearRema integer, Amount integer);
+
+CREATE FUNCTION dbo.spLookupCompInsuCouncelor()
+RETURNS TABLE ("ProfNumb" integer, "ProfId" text, "Name" text, "ProfDate" timestamp) LANGUAGE sql AS $$
+  SELECT ProfNumb, ProfID, Name, ProfDate FROM dbo.UXCounMast ORDER BY ProfNumb;
+$$;
+
+CREATE FUNCTION dbo.spCompInsuCounselorGet(profnumb integer)
+RETURNS TABLE ("ProfNumb" integer, "ProfId" text, "ProfDate" timestamp, "Name" text, "BirtDate" timestamp,
+  "DateGenu" boolean, "SuppYear" integer, "AnnuTakeHome" numeric, "BasiExpe" integer, "LifeStylExpe" integer,
+  "RunnCred" integer, "EmerExpe" integer, "FinaExpe" integer, "MediProt" integer, "AcciProt" integer,
+  "PensProv" integer, "ExisInsu" integer, "InteRate" numeric, "InflRate" numeric, "EducInflRate" numeric)
+LANGUAGE sql AS $$
+  SELECT ProfNumb, ProfID, ProfDate, Name, BirtDate, DateGenu, SuppYear, AnnuTakeHome, BasiExpe, LifeStylExpe,
+    RunnCred, EmerExpe, FinaExpe, MediProt, AcciProt, PensProv, ExisInsu, InteRate, InflRate, EducInflRate
+  FROM dbo.UXCounMast WHERE ProfNumb = $1;
+$$;
+
+-- Three result sets: education, loans and dreams rows of the profile.
+CREATE FUNCTION dbo.spCompInsuCounselorData(profnumb integer)
+RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
+DECLARE
+  kind text;
+  rows refcursor;
+BEGIN
+  FOREACH kind IN ARRAY ARRAY['E', 'L', 'D'] LOOP
+    rows := NULL;
+    OPEN rows FOR SELECT d.DataType AS "DataType", d.Description AS "Description", d.YearRema AS "YearRema",
+      d.Amount AS "Amount" FROM dbo.UXCounDeta d WHERE d.ProfNumb = $1 AND d.DataType = kind ORDER BY d.CounDetaID;
+    RETURN NEXT rows;
+  END LOOP;
+END $$;
+
+CREATE FUNCTION dbo.spCompInsuCounselorSave(profdate timestamp, name text, birtdate timestamp, dategenu boolean,
+  suppyear integer, annutakehome numeric, basiexpe integer, lifestylexpe integer, runncred integer,
+  emerexpe integer, finaexpe integer, mediprot integer, acciprot integer, pensprov integer, exisinsu integer,
+  interate numeric, inflrate numeric, educinflrate numeric, profid text, INOUT profnumb integer)
+LANGUAGE plpgsql AS $$
+BEGIN
+  IF coalesce(profnumb, 0) = 0 THEN
+    INSERT INTO dbo.UXCounMast (ProfDate, Name, BirtDate, DateGenu, SuppYear, AnnuTakeHome, BasiExpe, LifeStylExpe,
+      RunnCred, EmerExpe, FinaExpe, MediProt, AcciProt, PensProv, ExisInsu, InteRate, InflRate, EducInflRate, ProfID)
+    VALUES ($1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15, $16, $17, $18, $19)
+    RETURNING UXCounMast.ProfNumb INTO profnumb;
+  ELSE
+    UPDATE dbo.UXCounMast c SET ProfDate = $1, Name = $2, BirtDate = $3, DateGenu = $4, SuppYear = $5,
+      AnnuTakeHome = $6, BasiExpe = $7, LifeStylExpe = $8, RunnCred = $9, EmerExpe = $10, FinaExpe = $11,
+      MediProt = $12, AcciProt = $13, PensProv = $14, ExisInsu = $15, InteRate = $16, InflRate = $17,
+      EducInflRate = $18, ProfID = $19
+    WHERE c.ProfNumb = $20;
+  END IF;
+END $$;
+
+CREATE FUNCTION dbo.spCompInsuCounsDetailSave(datatype text, description text, yearrema integer, amount integer,
+  profnumb integer)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UXCounDeta (ProfNumb, DataType, Description, YearRema, Amount) VALUES ($5, $1, $2, $3, $4);
+$$;
+
+CREATE FUNCTION dbo.spCompInsuCounselorDelete(profnumb integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UXCounMast WHERE ProfNumb = $1;
+$$;
+
 -- Seed rows of reference data that no job of the layer writes ----------------------------------
 INSERT INTO dbo.UMRiskAppe (RiskAppeDesc, Equity, Balanced, Debt) VALUES
   ('Conservative', 20, 30, 50), ('Moderate', 50, 30, 20), ('Aggressive', 80, 10, 10);

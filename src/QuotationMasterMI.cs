@@ -30,11 +30,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		
 		#region GetData
 		/// <summary>
-		/// No try/finally wrapper here; exceptions from Quotation reach the caller unchanged.
+		/// No try/finally wrapper here; exceptions from QuotationMI reach the caller unchanged.
 		/// </summary>
 		public DataTable GetData()			
 		{
-			Quotation quotation = new Quotation(dataLib);
+			QuotationMI quotation = new QuotationMI(dataLib);
 			return(quotation.GetData());
 		}
 		#endregion
@@ -42,19 +42,19 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		#region GetMasterRow
 		public DataRow GetMasterRow(object quotationID)			
 		{
-			Quotation quotation = new Quotation(dataLib);
+			QuotationMI quotation = new QuotationMI(dataLib);
 			return(quotation.GetMasterRow(quotationID));
 		}
 		#endregion
 		
 		#region GetDetailData
 		/// <summary>
-		/// Unlike QuotationMaster, this takes no scenario ID and passes the object straight on, so
-		/// a DBParameters with IsCalledFrom can reach the fund queries.
+		/// Unlike QuotationMaster, this takes no scenario ID; the profile ID is passed straight on
+		/// and must convert to Int32.
 		/// </summary>
 		public DataSet GetDetailData(object quotationID)
 		{
-			Quotation quotation = new Quotation(dataLib);
+			QuotationMI quotation = new QuotationMI(dataLib);
 			return(quotation.GetDetailData(quotationID));
 		}
 		#endregion
@@ -62,7 +62,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		#region SaveMasterDetail
 		public int SaveMasterDetail(DataRow quotationRow, DataSet quotationDetailData)
 		{
-			Quotation quotation = new Quotation(dataLib);
+			QuotationMI quotation = new QuotationMI(dataLib);
 			return(quotation.SaveMasterDetail(quotationRow,
 				quotationDetailData));
 		}
@@ -71,7 +71,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		#region DeleteMasterDetail
 		public bool DeleteMasterDetail(object quotationID)			
 		{
-			Quotation quotation = new Quotation(dataLib);
+			QuotationMI quotation = new QuotationMI(dataLib);
 			return(quotation.DeleteMasterDetail(quotationID));
 		}
 		#endregion

@@ -452,6 +452,408 @@ RETURNS void LANGUAGE sql AS $$
   DELETE FROM dbo.UXCounMast WHERE ProfNumb = $1;
 $$;
 
+-- Goal-based planning ----------------------------------------------------------------------------
+CREATE TABLE dbo.UMMemb (MembID serial PRIMARY KEY, MembName text, RiskProfID integer);
+CREATE TABLE dbo.UMMembMF (FoliID serial PRIMARY KEY, MembID integer, FundID integer, PresAUM float8, FundSIP float8,
+  SIPID integer);
+CREATE TABLE dbo.UMMembLife (PoliKey serial PRIMARY KEY, MembID integer, ProdID integer, ProdName text, InsuID integer,
+  EstiRetuAmou float8, Term integer, StarDate timestamp, MatuDate timestamp);
+CREATE TABLE dbo.UMMembFix (FixID serial PRIMARY KEY, MembID integer, InveDesc text, InveAmou float8, InteRate float8,
+  Term integer, StarDate timestamp, MatuDate timestamp, Compounding text, EstiRetuAmou float8);
+CREATE TABLE dbo.UMMembGold (MembID integer PRIMARY KEY, Gold24Ct float8, Gold22Ct float8, Gold18Ct float8);
+CREATE TABLE dbo.UMMembStock (TranID serial PRIMARY KEY, MembID integer, InveDesc text, InveAmou float8,
+  NoOfShares float8, EstiGrowRate float8);
+CREATE TABLE dbo.UMGoldRate (Carat integer PRIMARY KEY, Rate float8);
+CREATE TABLE dbo.UMModelPort (ModeID serial PRIMARY KEY, ModeName text);
+CREATE TABLE dbo.UMModelFund (ModeID integer, FundID integer, FundType text, IsSIP boolean, Percentage float8,
+  BSECode text);
+CREATE TABLE dbo.UMRiskProfQues (QustnID serial PRIMARY KEY, Question text, Option1 text, Option2 text, Option3 text);
+
+CREATE TABLE dbo.UMGoalPlanMast (
+  PlanID serial PRIMARY KEY,
+  PlanRefeNumb text, CustName text, MembID integer, GoalRealAftrYear integer, PlanDate timestamp,
+  GoalID integer, GoalTitl text, GoalType text, GoalStarYear integer, GoalEndYear integer, IncoFreq text,
+  PresValu float8, InflRate float8, FutuValu float8, GoalProt boolean, CustRiskProfID integer,
+  LumpInveBudg float8, ReguSaviTerm integer, EquiAllo float8, DebAllo float8, ExpeEquiRetu float8,
+  ExpeDebtRetu float8, GoldRate float8, GoldGrowRate float8, MappStatus boolean, ExisInvePer integer,
+  TotalInveMadeWithExstInv float8, MappDate timestamp, ReviewDate timestamp, InveAge integer,
+  IncoStarAge integer, IncoEndAge integer, IncomGrowRate float8, LegCreated float8, LumpsumAtRetiremt float8,
+  TargetCorpus float8, EquiAlloAtInco float8, DebtAlloAtInco float8, IncoGrowRate float8, IncoType text,
+  ModeLSID integer, ModelSIPID integer, SIPRequired float8, TotalProvision float8, InvePrefType integer,
+  IsWhatIftrue boolean);
+CREATE TABLE dbo.UMGoalInveMF (ExisInveID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, InveType text, InveDesc text, FundID integer,
+  PresAUM float8, FundSIP float8, MFAUMAdvi text, MFRedeemAUM float8, MFSIPAdvi text, MFReduSIP float8,
+  FoliID integer, SIPID integer);
+CREATE TABLE dbo.UMGoalInveLife (ExisInveID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, InveType text, InveDesc text,
+  EstiRetuAmou float8, ProdID integer, Term integer, StarDate timestamp, MatuDate timestamp, InsuID integer,
+  PoliKey integer);
+CREATE TABLE dbo.UMGoalInveFix (ExisInveID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, InveType text, InveDesc text,
+  EstiRetuAmou float8, Term integer, StarDate timestamp, MatuDate timestamp, InteRate float8, Compounding text,
+  InveAmou float8, ExistMapInveID integer);
+CREATE TABLE dbo.UMGoalInveGold (ExisInveID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, InveType text, Gold24Ct float8,
+  Gold22Ct float8, Gold18Ct float8, EstiGold24Ct float8, EstiGold22Ct float8, EstiGold18Ct float8);
+CREATE TABLE dbo.UMGoalInveStock (ExisInveID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, InveType text, InveDesc text,
+  InveAmou float8, EstiGrowRate float8, NoOfShares float8, StockAdvi text, StockSell float8, TranID integer);
+CREATE TABLE dbo.UMGoalInveOther (ExisInveID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, InveType text, InveDesc text,
+  EstiRetuAmou float8, InveAmou float8, EstiGrowRate float8);
+-- Planning rows of goal plans and, with IsUltra, of Ultra Tarang plans.
+CREATE TABLE dbo.UMGoalInvePlan (InvePlanID serial PRIMARY KEY, PlanID integer, FundID integer, InveEqui float8,
+  InveDebt float8, Type text, Remark text, IsUltra boolean);
+CREATE TABLE dbo.UMGoalRecoFutu (GoalFutuID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, "Desc" text, InveEqui float8,
+  InveDebt float8, Remark text);
+CREATE TABLE dbo.UMGoalCust (CustGoalID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, YrsFromNow integer, CalenYr integer,
+  AmouNeed float8, InflRate float8, FutuValu float8, Purpose text, SipReq float8, TotalProvision float8,
+  AmtacheivedbyLumpsum float8, AmtacheivedbyAUM float8, LSEquity float8, LSDebt float8, SIPEquity float8,
+  SIPDebt float8, IsGoalProtected boolean);
+
+-- No plan ID (a new plan) gives no row: the caller starts from a blank one.
+CREATE FUNCTION dbo.spGoalPlanMastGet(planid integer DEFAULT NULL)
+RETURNS TABLE ("PlanID" integer,
+  "PlanRefeNumb" text, "CustName" text, "MembID" integer, "GoalRealAftrYear" integer, "PlanDate" timestamp,
+  "GoalID" integer, "GoalTitl" text, "GoalType" text, "GoalStarYear" integer, "GoalEndYear" integer,
+  "IncoFreq" text, "PresValu" float8, "InflRate" float8, "FutuValu" float8, "GoalProt" boolean,
+  "CustRiskProfID" integer, "LumpInveBudg" float8, "ReguSaviTerm" integer, "EquiAllo" float8,
+  "DebAllo" float8, "ExpeEquiRetu" float8, "ExpeDebtRetu" float8, "GoldRate" float8, "GoldGrowRate" float8,
+  "MappStatus" boolean, "ExisInvePer" integer, "TotalInveMadeWithExstInv" float8, "MappDate" timestamp,
+  "ReviewDate" timestamp, "InveAge" integer, "IncoStarAge" integer, "IncoEndAge" integer,
+  "IncomGrowRate" float8, "LegCreated" float8, "LumpsumAtRetiremt" float8, "TargetCorpus" float8,
+  "EquiAlloAtInco" float8, "DebtAlloAtInco" float8, "IncoGrowRate" float8, "IncoType" text,
+  "ModeLSID" integer, "ModelSIPID" integer, "SIPRequired" float8, "TotalProvision" float8,
+  "InvePrefType" integer, "IsWhatIftrue" boolean)
+LANGUAGE sql AS $$
+  SELECT PlanID,
+    PlanRefeNumb, CustName, MembID, GoalRealAftrYear, PlanDate, GoalID, GoalTitl, GoalType, GoalStarYear,
+    GoalEndYear, IncoFreq, PresValu, InflRate, FutuValu, GoalProt, CustRiskProfID, LumpInveBudg,
+    ReguSaviTerm, EquiAllo, DebAllo, ExpeEquiRetu, ExpeDebtRetu, GoldRate, GoldGrowRate, MappStatus,
+    ExisInvePer, TotalInveMadeWithExstInv, MappDate, ReviewDate, InveAge, IncoStarAge, IncoEndAge,
+    IncomGrowRate, LegCreated, LumpsumAtRetiremt, TargetCorpus, EquiAlloAtInco, DebtAlloAtInco, IncoGrowRate,
+    IncoType, ModeLSID, ModelSIPID, SIPRequired, TotalProvision, InvePrefType, IsWhatIftrue
+  FROM dbo.UMGoalPlanMast WHERE PlanID = $1;
+$$;
+
+CREATE FUNCTION dbo.spGoalPlanMastSave(INOUT planid integer,
+  planrefenumb text, custname text, membid integer, goalrealaftryear integer, plandate timestamp,
+  goalid integer, goaltitl text, goaltype text, goalstaryear integer, goalendyear integer, incofreq text,
+  presvalu float8, inflrate float8, futuvalu float8, goalprot boolean, custriskprofid integer,
+  lumpinvebudg float8, regusaviterm integer, equiallo float8, deballo float8, expeequiretu float8,
+  expedebtretu float8, goldrate float8, goldgrowrate float8, mappstatus boolean, exisinveper integer,
+  totalinvemadewithexstinv float8, mappdate timestamp, reviewdate timestamp, inveage integer,
+  incostarage integer, incoendage integer, incomgrowrate float8, legcreated float8, lumpsumatretiremt float8,
+  targetcorpus float8, equialloatinco float8, debtalloatinco float8, incogrowrate float8, incotype text,
+  models integer, modesip integer, siprequired float8, totalprovision float8, invepreftype integer,
+  iswhatiftrue boolean)
+LANGUAGE plpgsql AS $$
+BEGIN
+  IF coalesce(planid, 0) = 0 THEN
+    INSERT INTO dbo.UMGoalPlanMast (
+      PlanRefeNumb, CustName, MembID, GoalRealAftrYear, PlanDate, GoalID, GoalTitl, GoalType, GoalStarYear,
+      GoalEndYear, IncoFreq, PresValu, InflRate, FutuValu, GoalProt, CustRiskProfID, LumpInveBudg,
+      ReguSaviTerm, EquiAllo, DebAllo, ExpeEquiRetu, ExpeDebtRetu, GoldRate, GoldGrowRate, MappStatus,
+      ExisInvePer, TotalInveMadeWithExstInv, MappDate, ReviewDate, InveAge, IncoStarAge, IncoEndAge,
+      IncomGrowRate, LegCreated, LumpsumAtRetiremt, TargetCorpus, EquiAlloAtInco, DebtAlloAtInco,
+      IncoGrowRate, IncoType, ModeLSID, ModelSIPID, SIPRequired, TotalProvision, InvePrefType, IsWhatIftrue)
+    VALUES (
+      $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15, $16, $17, $18, $19, $20, $21, $22, $23,
+      $24, $25, $26, $27, $28, $29, $30, $31, $32, $33, $34, $35, $36, $37, $38, $39, $40, $41, $42, $43,
+      $44, $45, $46, $47)
+    RETURNING UMGoalPlanMast.PlanID INTO planid;
+  ELSE
+    UPDATE dbo.UMGoalPlanMast g SET
+      PlanRefeNumb = $2, CustName = $3, MembID = $4, GoalRealAftrYear = $5, PlanDate = $6, GoalID = $7,
+      GoalTitl = $8, GoalType = $9, GoalStarYear = $10, GoalEndYear = $11, IncoFreq = $12, PresValu = $13,
+      InflRate = $14, FutuValu = $15, GoalProt = $16, CustRiskProfID = $17, LumpInveBudg = $18,
+      ReguSaviTerm = $19, EquiAllo = $20, DebAllo = $21, ExpeEquiRetu = $22, ExpeDebtRetu = $23,
+      GoldRate = $24, GoldGrowRate = $25, MappStatus = $26, ExisInvePer = $27,
+      TotalInveMadeWithExstInv = $28, MappDate = $29, ReviewDate = $30, InveAge = $31, IncoStarAge = $32,
+      IncoEndAge = $33, IncomGrowRate = $34, LegCreated = $35, LumpsumAtRetiremt = $36, TargetCorpus = $37,
+      EquiAlloAtInco = $38, DebtAlloAtInco = $39, IncoGrowRate = $40, IncoType = $41, ModeLSID = $42,
+      ModelSIPID = $43, SIPRequired = $44, TotalProvision = $45, InvePrefType = $46, IsWhatIftrue = $47
+    WHERE g.PlanID = $1;
+  END IF;
+END $$;
+
+-- Clears a goal plan's detail rows before they are written again.
+CREATE FUNCTION dbo.spGoalUpdateDelete(planid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMGoalInveMF WHERE PlanID = $1;
+  DELETE FROM dbo.UMGoalInveLife WHERE PlanID = $1;
+  DELETE FROM dbo.UMGoalInveFix WHERE PlanID = $1;
+  DELETE FROM dbo.UMGoalInveGold WHERE PlanID = $1;
+  DELETE FROM dbo.UMGoalInveStock WHERE PlanID = $1;
+  DELETE FROM dbo.UMGoalInveOther WHERE PlanID = $1;
+  DELETE FROM dbo.UMGoalInvePlan WHERE PlanID = $1 AND NOT IsUltra;
+  DELETE FROM dbo.UMGoalRecoFutu WHERE PlanID = $1;
+  DELETE FROM dbo.UMGoalCust WHERE PlanID = $1;
+$$;
+
+CREATE FUNCTION dbo.spGoalPlanningDelete(planid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMGoalInvePlan WHERE PlanID = $1 AND NOT IsUltra;
+  DELETE FROM dbo.UMGoalPlanMast WHERE PlanID = $1;
+$$;
+
+CREATE FUNCTION dbo.spGoalPlanQuotNoDuplCheck(planid integer, planrefenumb text)
+RETURNS integer LANGUAGE sql AS $$
+  SELECT CASE WHEN EXISTS (SELECT 1 FROM dbo.UMGoalPlanMast WHERE PlanRefeNumb = $2 AND PlanID <> $1) THEN 1 ELSE 0 END;
+$$;
+
+CREATE FUNCTION dbo.spGoalInveInMFSave(exisinveid integer, planid integer, invetype text, invedesc text,
+  fundid integer, presaum float8, fundsip float8, mfaumadvi text, mfredeemaum float8, mfsipadvi text,
+  mfredusip float8, foliid integer, sipid integer)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalInveMF (PlanID, InveType, InveDesc, FundID, PresAUM, FundSIP, MFAUMAdvi, MFRedeemAUM,
+    MFSIPAdvi, MFReduSIP, FoliID, SIPID) VALUES ($2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13);
+$$;
+
+CREATE FUNCTION dbo.spGoalInveInLifeSave(exisinveid integer, planid integer, invetype text, invedesc text,
+  estiretuamou float8, prodid integer, term integer, stardate timestamp, matudate timestamp, insuid integer,
+  polikey integer)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalInveLife (PlanID, InveType, InveDesc, EstiRetuAmou, ProdID, Term, StarDate, MatuDate,
+    InsuID, PoliKey) VALUES ($2, $3, $4, $5, $6, $7, $8, $9, $10, $11);
+$$;
+
+CREATE FUNCTION dbo.spGoalInveFixSave(exisinveid integer, planid integer, invetype text, invedesc text,
+  estiretuamou float8, term integer, stardate timestamp, matudate timestamp, interate float8, compounding text,
+  inveamou float8, existmapinveid integer)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalInveFix (PlanID, InveType, InveDesc, EstiRetuAmou, Term, StarDate, MatuDate, InteRate,
+    Compounding, InveAmou, ExistMapInveID) VALUES ($2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12);
+$$;
+
+CREATE FUNCTION dbo.spGoalInveGoldSave(exisinveid integer, planid integer, invetype text, inveingold24ct float8,
+  inveingold22ct float8, inveingold18ct float8, estipresvaluingold24ct float8, estipresvaluingold22ct float8,
+  estipresvaluingold18ct float8)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalInveGold (PlanID, InveType, Gold24Ct, Gold22Ct, Gold18Ct, EstiGold24Ct, EstiGold22Ct,
+    EstiGold18Ct) VALUES ($2, $3, $4, $5, $6, $7, $8, $9);
+$$;
+
+CREATE FUNCTION dbo.spGoalInveStockSave(exisinveid integer, planid integer, invetype text, invedesc text,
+  inveamou float8, estigrowrate float8, noofshares float8, stockadvi text, stocksell float8, tranid integer)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalInveStock (PlanID, InveType, InveDesc, InveAmou, EstiGrowRate, NoOfShares, StockAdvi,
+    StockSell, TranID) VALUES ($2, $3, $4, $5, $6, $7, $8, $9, $10);
+$$;
+
+CREATE FUNCTION dbo.spGoalInveOtherSave(exisinveid integer, planid integer, invetype text, invedesc text,
+  estiretuamou float8, inveamou float8, estigrowrate float8)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalInveOther (PlanID, InveType, InveDesc, EstiRetuAmou, InveAmou, EstiGrowRate)
+  VALUES ($2, $3, $4, $5, $6, $7);
+$$;
+
+CREATE FUNCTION dbo.spGoalInvePlanningSave(inveplanid integer, planid integer, fundid integer, inveequi float8,
+  invedebt float8, "type" text, remark text, isultrataranplan boolean)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalInvePlan (PlanID, FundID, InveEqui, InveDebt, Type, Remark, IsUltra)
+  VALUES ($2, $3, $4, $5, $6, $7, coalesce($8, false));
+$$;
+
+CREATE FUNCTION dbo.spGoalInveRecoFutuSave(goalfutuid integer, planid integer, "desc" text, inveequi float8,
+  invedebt float8, remark text)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalRecoFutu (PlanID, "Desc", InveEqui, InveDebt, Remark) VALUES ($2, $3, $4, $5, $6);
+$$;
+
+CREATE FUNCTION dbo.spCustomizedGoal(planid integer, yrsfromnow integer, calenyr integer, amouneed float8,
+  inflrate float8, futuvalu float8, purpose text, sipreq float8, totalprovision float8,
+  amtacheivedbylumpsum float8, amtacheivedbyaum float8, lsequity float8, lsdebt float8, sipequity float8,
+  sipdebt float8, isgoalprotected boolean)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalCust (PlanID, YrsFromNow, CalenYr, AmouNeed, InflRate, FutuValu, Purpose, SipReq,
+    TotalProvision, AmtacheivedbyLumpsum, AmtacheivedbyAUM, LSEquity, LSDebt, SIPEquity, SIPDebt, IsGoalProtected)
+  VALUES ($1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15, $16);
+$$;
+
+-- A member's existing holdings (membid) or, from spGoalPlanDetails, a plan's saved existing investments
+-- (planid), as the five tables the goal save reads: MF, life, fixed, gold, stock. Gold always has two rows:
+-- quantities per purity, then their estimated present values.
+CREATE FUNCTION dbo.spGetExistingDataforGoal(membid integer, planid integer DEFAULT NULL)
+RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+DECLARE c_mf refcursor; c_life refcursor; c_fix refcursor; c_gold refcursor; c_stock refcursor;
+BEGIN
+  OPEN c_mf FOR SELECT g.ExisInveID AS "ExisInveID", g.InveType AS "InveType", g.FundID AS "FundID",
+      f.FundName AS "FundName", g.PresAUM AS "PresAUM", g.FundSIP AS "FundSIP", g.MFAUMAdvi AS "MFAUMAdvi",
+      g.MFRedeemAUM AS "MFRedeemAUM", g.MFSIPAdvi AS "MFSIPAdvi", g.MFReduSIP AS "MFReduSIP",
+      g.FoliID AS "foliid", g.SIPID AS "SIPID"
+    FROM (SELECT ExisInveID, InveType, FundID, PresAUM, FundSIP, MFAUMAdvi, MFRedeemAUM, MFSIPAdvi, MFReduSIP,
+            FoliID, SIPID FROM dbo.UMGoalInveMF WHERE PlanID = $2
+          UNION ALL
+          SELECT NULL, 'MF', FundID, PresAUM, FundSIP, NULL, NULL, NULL, NULL, FoliID, SIPID
+          FROM dbo.UMMembMF WHERE MembID = $1) g
+    LEFT JOIN dbo.UMFund f ON f.FundID = g.FundID ORDER BY g.ExisInveID, g.FoliID;
+  RETURN NEXT c_mf;
+  OPEN c_life FOR SELECT * FROM (
+      SELECT ExisInveID AS "ExisInveID", InveType AS "InveType", InveDesc AS "ProdName",
+        EstiRetuAmou AS "EstiRetuAmou", ProdID AS "ProdID", Term AS "Term", StarDate AS "StarDate",
+        MatuDate AS "MatuDate", InsuID AS "InsuID", PoliKey AS "PoliKey" FROM dbo.UMGoalInveLife WHERE PlanID = $2
+      UNION ALL
+      SELECT NULL, 'Life', ProdName, EstiRetuAmou, ProdID, Term, StarDate, MatuDate, InsuID, PoliKey
+      FROM dbo.UMMembLife WHERE MembID = $1) l ORDER BY 1, "PoliKey";
+  RETURN NEXT c_life;
+  OPEN c_fix FOR SELECT * FROM (
+      SELECT ExisInveID AS "ExisInveID", InveType AS "InveType", InveDesc AS "InveDesc",
+        EstiRetuAmou AS "EstiRetuAmou", Term AS "Term", StarDate AS "StarDate", MatuDate AS "MatuDate",
+        InteRate AS "InteRate", Compounding AS "Compounding", InveAmou AS "InveAmou",
+        ExistMapInveID AS "ExistMapInveID" FROM dbo.UMGoalInveFix WHERE PlanID = $2
+      UNION ALL
+      SELECT NULL, 'Fixed', InveDesc, EstiRetuAmou, Term, StarDate, MatuDate, InteRate, Compounding, InveAmou, FixID
+      FROM dbo.UMMembFix WHERE MembID = $1) x ORDER BY 1, "ExistMapInveID";
+  RETURN NEXT c_fix;
+  OPEN c_gold FOR
+    WITH held AS (
+      SELECT ExisInveID, InveType, Gold24Ct, Gold22Ct, Gold18Ct, EstiGold24Ct, EstiGold22Ct, EstiGold18Ct
+      FROM dbo.UMGoalInveGold WHERE PlanID = $2
+      UNION ALL
+      SELECT NULL, 'Gold', m.Gold24Ct, m.Gold22Ct, m.Gold18Ct, m.Gold24Ct * r24.Rate, m.Gold22Ct * r22.Rate,
+        m.Gold18Ct * r18.Rate
+      FROM dbo.UMMembGold m LEFT JOIN dbo.UMGoldRate r24 ON r24.Carat = 24
+        LEFT JOIN dbo.UMGoldRate r22 ON r22.Carat = 22 LEFT JOIN dbo.UMGoldRate r18 ON r18.Carat = 18
+      WHERE m.MembID = $1),
+    one AS (SELECT * FROM held UNION ALL
+      SELECT NULL, 'Gold', NULL, NULL, NULL, NULL, NULL, NULL WHERE NOT EXISTS (SELECT 1 FROM held) LIMIT 1)
+    SELECT "ExisInveID", "InveType", "Gold24Ct", "Gold22Ct", "Gold18Ct" FROM (
+      SELECT 1 AS k, ExisInveID AS "ExisInveID", InveType AS "InveType", Gold24Ct AS "Gold24Ct",
+        Gold22Ct AS "Gold22Ct", Gold18Ct AS "Gold18Ct" FROM one
+      UNION ALL
+      SELECT 2, ExisInveID, InveType, EstiGold24Ct, EstiGold22Ct, EstiGold18Ct FROM one) rows ORDER BY k;
+  RETURN NEXT c_gold;
+  OPEN c_stock FOR SELECT * FROM (
+      SELECT ExisInveID AS "ExisInveID", InveType AS "InveType", InveDesc AS "InveDesc", InveAmou AS "InveAmou",
+        EstiGrowRate AS "EstiGrowRate", NoOfShares AS "NoOfShares", StockAdvi AS "StockAdvi",
+        StockSell AS "stockSell", TranID AS "TRANID" FROM dbo.UMGoalInveStock WHERE PlanID = $2
+      UNION ALL
+      SELECT NULL, 'Stock', InveDesc, InveAmou, EstiGrowRate, NoOfShares, NULL, NULL, TranID
+      FROM dbo.UMMembStock WHERE MembID = $1) s ORDER BY 1, "TRANID";
+  RETURN NEXT c_stock;
+END $$;
+
+-- 14 result sets, in the order GetDetailData names them; the last read-only ones are derived from the
+-- plan and the reference tables.
+CREATE FUNCTION dbo.spGoalPlanDetails(planid integer DEFAULT NULL)
+RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+DECLARE c_other refcursor; c_futu refcursor; c_plan refcursor; c_summary refcursor; c_rate refcursor;
+  c_lumpsum refcursor; c_sip refcursor; c_model refcursor; c_cust refcursor;
+BEGIN
+  RETURN QUERY SELECT * FROM dbo.spGetExistingDataforGoal(NULL, $1);
+  OPEN c_other FOR SELECT ExisInveID AS "ExisInveID", InveType AS "InveType", InveDesc AS "InveDesc",
+      EstiRetuAmou AS "EstiRetuAmou", InveAmou AS "InveAmou", EstiGrowRate AS "EstiGrowRate"
+    FROM dbo.UMGoalInveOther WHERE PlanID = $1 ORDER BY ExisInveID;
+  RETURN NEXT c_other;
+  OPEN c_futu FOR SELECT GoalFutuID AS "GoalFutuID", "Desc", InveEqui AS "InveEqui", InveDebt AS "InveDebt",
+      Remark AS "Remark" FROM dbo.UMGoalRecoFutu WHERE PlanID = $1 ORDER BY GoalFutuID;
+  RETURN NEXT c_futu;
+  OPEN c_plan FOR SELECT InvePlanID AS "InvePlanID", FundID AS "FundID", InveEqui AS "InveEqui",
+      InveDebt AS "InveDebt", Type AS "Type", Remark AS "Remark", IsUltra AS "isUltrataranplan"
+    FROM dbo.UMGoalInvePlan WHERE PlanID = $1 AND NOT IsUltra ORDER BY InvePlanID;
+  RETURN NEXT c_plan;
+  OPEN c_summary FOR SELECT * FROM (
+      SELECT 'MF' AS "InveType", sum(PresAUM) AS "Amount" FROM dbo.UMGoalInveMF WHERE PlanID = $1
+      UNION ALL SELECT 'Life', sum(EstiRetuAmou) FROM dbo.UMGoalInveLife WHERE PlanID = $1
+      UNION ALL SELECT 'Fixed', sum(InveAmou) FROM dbo.UMGoalInveFix WHERE PlanID = $1
+      UNION ALL SELECT 'Gold', sum(coalesce(EstiGold24Ct, 0) + coalesce(EstiGold22Ct, 0) + coalesce(EstiGold18Ct, 0))
+        FROM dbo.UMGoalInveGold WHERE PlanID = $1
+      UNION ALL SELECT 'Stock', sum(InveAmou) FROM dbo.UMGoalInveStock WHERE PlanID = $1
+      UNION ALL SELECT 'Other', sum(InveAmou) FROM dbo.UMGoalInveOther WHERE PlanID = $1) s
+    WHERE "Amount" IS NOT NULL;
+  RETURN NEXT c_summary;
+  OPEN c_rate FOR SELECT Carat AS "Carat", Rate AS "Rate" FROM dbo.UMGoldRate ORDER BY Carat DESC;
+  RETURN NEXT c_rate;
+  OPEN c_lumpsum FOR SELECT m.FundID AS "FundID", f.FundName AS "FundName", m.Percentage AS "Percentage"
+    FROM dbo.UMGoalPlanMast g JOIN dbo.UMModelFund m ON m.ModeID = g.ModeLSID AND NOT m.IsSIP
+    LEFT JOIN dbo.UMFund f ON f.FundID = m.FundID WHERE g.PlanID = $1 ORDER BY m.FundID;
+  RETURN NEXT c_lumpsum;
+  OPEN c_sip FOR SELECT m.FundID AS "FundID", f.FundName AS "FundName", m.Percentage AS "Percentage"
+    FROM dbo.UMGoalPlanMast g JOIN dbo.UMModelFund m ON m.ModeID = g.ModelSIPID AND m.IsSIP
+    LEFT JOIN dbo.UMFund f ON f.FundID = m.FundID WHERE g.PlanID = $1 ORDER BY m.FundID;
+  RETURN NEXT c_sip;
+  OPEN c_model FOR SELECT ModeID AS "ModeID", ModeName AS "ModeName" FROM dbo.UMModelPort ORDER BY ModeID;
+  RETURN NEXT c_model;
+  OPEN c_cust FOR SELECT YrsFromNow AS "YrsFromNow", CalenYr AS "CalenYr", AmouNeed AS "AmouNeed",
+      InflRate AS "InflRate", FutuValu AS "FutuValu", Purpose AS "Purpose", SipReq AS "SipReq",
+      TotalProvision AS "TotalProvision", AmtacheivedbyLumpsum AS "AmtacheivedbyLumpsum",
+      AmtacheivedbyAUM AS "AmtacheivedbyAUM", LSEquity AS "LSEquity", LSDebt AS "LSDebt",
+      SIPEquity AS "SIPEquity", SIPDebt AS "SIPDebt", IsGoalProtected AS "IsGoalProtected"
+    FROM dbo.UMGoalCust WHERE PlanID = $1 ORDER BY CustGoalID;
+  RETURN NEXT c_cust;
+END $$;
+
+-- The customised goal view of a plan, drawn from what the plan saved.
+CREATE FUNCTION dbo.spCustomizedGoalPlanDetails(planid integer)
+RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+DECLARE c_goals refcursor; c_existing refcursor; c_recommended refcursor; c_maturity refcursor;
+  c_schemes refcursor;
+BEGIN
+  OPEN c_goals FOR SELECT CalenYr AS "CalenYr", YrsFromNow AS "YrsFromNow", Purpose AS "Purpose",
+      AmouNeed AS "AmouNeed", FutuValu AS "FutuValu", SipReq AS "SipReq", IsGoalProtected AS "IsGoalProtected"
+    FROM dbo.UMGoalCust WHERE PlanID = $1 ORDER BY CalenYr, CustGoalID;
+  RETURN NEXT c_goals;
+  OPEN c_existing FOR SELECT * FROM (
+      SELECT 'MF' AS "InveType", f.FundName AS "InveDesc", m.PresAUM AS "Amount"
+      FROM dbo.UMGoalInveMF m LEFT JOIN dbo.UMFund f ON f.FundID = m.FundID WHERE m.PlanID = $1
+      UNION ALL SELECT 'Life', InveDesc, EstiRetuAmou FROM dbo.UMGoalInveLife WHERE PlanID = $1
+      UNION ALL SELECT 'Fixed', InveDesc, InveAmou FROM dbo.UMGoalInveFix WHERE PlanID = $1
+      UNION ALL SELECT 'Stock', InveDesc, InveAmou FROM dbo.UMGoalInveStock WHERE PlanID = $1
+      UNION ALL SELECT 'Other', InveDesc, InveAmou FROM dbo.UMGoalInveOther WHERE PlanID = $1) e;
+  RETURN NEXT c_existing;
+  OPEN c_recommended FOR SELECT p.FundID AS "FundID", f.FundName AS "FundName", p.InveEqui AS "InveEqui",
+      p.InveDebt AS "InveDebt", p.Type AS "Type"
+    FROM dbo.UMGoalInvePlan p LEFT JOIN dbo.UMFund f ON f.FundID = p.FundID
+    WHERE p.PlanID = $1 AND NOT p.IsUltra ORDER BY p.InvePlanID;
+  RETURN NEXT c_recommended;
+  OPEN c_maturity FOR SELECT * FROM (
+      SELECT 'Life' AS "InveType", InveDesc AS "InveDesc", MatuDate AS "MatuDate", EstiRetuAmou AS "EstiRetuAmou"
+      FROM dbo.UMGoalInveLife WHERE PlanID = $1
+      UNION ALL SELECT 'Fixed', InveDesc, MatuDate, EstiRetuAmou FROM dbo.UMGoalInveFix WHERE PlanID = $1) m
+    ORDER BY "MatuDate";
+  RETURN NEXT c_maturity;
+  OPEN c_schemes FOR SELECT "Desc", InveEqui AS "InveEqui", InveDebt AS "InveDebt", Remark AS "Remark"
+    FROM dbo.UMGoalRecoFutu WHERE PlanID = $1 ORDER BY GoalFutuID;
+  RETURN NEXT c_schemes;
+END $$;
+
+CREATE FUNCTION dbo.spFundDetailsGet(fundid integer)
+RETURNS TABLE ("FundID" integer, "FundName" text, "FundCate" integer) LANGUAGE sql AS $$
+  SELECT FundID, FundName, FundCate FROM dbo.UMFund WHERE FundID = $1;
+$$;
+
+CREATE FUNCTION dbo.spModelFolioFundDetailsGet(modeid integer)
+RETURNS TABLE ("FundID" integer, "FundName" text, "FundType" text, "IsSIP" boolean, "Percentage" float8)
+LANGUAGE sql AS $$
+  SELECT m.FundID, f.FundName, m.FundType, m.IsSIP, m.Percentage
+  FROM dbo.UMModelFund m LEFT JOIN dbo.UMFund f ON f.FundID = m.FundID WHERE m.ModeID = $1 ORDER BY m.FundID, m.IsSIP;
+$$;
+
+-- The model's funds of a type, for SIP or lump sum, that carry a BSE scheme code.
+CREATE FUNCTION dbo.spModelBSEFolioFundDetailsGet(modeid integer, "type" text, issip boolean)
+RETURNS TABLE ("FundID" integer, "FundName" text, "BSECode" text, "Percentage" float8) LANGUAGE sql AS $$
+  SELECT m.FundID, f.FundName, m.BSECode, m.Percentage
+  FROM dbo.UMModelFund m LEFT JOIN dbo.UMFund f ON f.FundID = m.FundID
+  WHERE m.ModeID = $1 AND m.FundType = $2 AND m.IsSIP = $3 AND m.BSECode IS NOT NULL ORDER BY m.FundID;
+$$;
+
+CREATE FUNCTION dbo.spRISKPROFILEGet(qustnid integer)
+RETURNS TABLE ("QustnID" integer, "Question" text, "Option1" text, "Option2" text, "Option3" text) LANGUAGE sql AS $$
+  SELECT QustnID, Question, Option1, Option2, Option3 FROM dbo.UMRiskProfQues WHERE QustnID = $1;
+$$;
+
+CREATE FUNCTION dbo.spUpdateUserRiskProfiler(membid integer, riskid integer)
+RETURNS void LANGUAGE sql AS $$
+  UPDATE dbo.UMMemb SET RiskProfID = $2 WHERE MembID = $1;
+$$;
+
 -- Seed rows of reference data that no job of the layer writes ----------------------------------
 INSERT INTO dbo.UMRiskAppe (RiskAppeDesc, Equity, Balanced, Debt) VALUES
   ('Conservative', 20, 30, 50), ('Moderate', 50, 30, 20), ('Aggressive', 80, 10, 10);
@@ -460,3 +862,21 @@ INSERT INTO dbo.UMFund (FundName, FundCate) VALUES
   ('Income Debt Fund', 2), ('Gilt Debt Fund', 2), ('Liquid Debt Fund', 2),
   ('Balanced Advantage Fund', 3), ('Hybrid Equity Fund', 3), ('Monthly Income Fund', 3);
 INSERT INTO dbo.UMRideType (RideDesc) VALUES ('Accidental death benefit'), ('Critical illness'), ('Waiver of premium');
+INSERT INTO dbo.UMMemb (MembName, RiskProfID) VALUES ('Asha Rao', 1), ('Vikram Sen', 2);
+INSERT INTO dbo.UMMembMF (MembID, FundID, PresAUM, FundSIP, SIPID) VALUES
+  (1, 1, 250000, 5000, 11), (1, 4, 100000, 0, NULL), (2, 2, 75000, 2000, 12);
+INSERT INTO dbo.UMMembLife (MembID, ProdID, ProdName, InsuID, EstiRetuAmou, Term, StarDate, MatuDate) VALUES
+  (1, 5, 'Endowment Plus', 2, 800000, 20, '2015-04-01', '2035-04-01'), (2, 6, 'Money Back', 3, 300000, 15, '2018-01-01', '2033-01-01');
+INSERT INTO dbo.UMMembFix (MembID, InveDesc, InveAmou, InteRate, Term, StarDate, MatuDate, Compounding, EstiRetuAmou) VALUES
+  (1, 'Bank deposit', 200000, 7.1, 5, '2024-06-01', '2029-06-01', 'Quarterly', 282000);
+INSERT INTO dbo.UMMembGold (MembID, Gold24Ct, Gold22Ct, Gold18Ct) VALUES (1, 10, 20, 0), (2, 0, 5, 0);
+INSERT INTO dbo.UMMembStock (MembID, InveDesc, InveAmou, NoOfShares, EstiGrowRate) VALUES
+  (1, 'Infra Ltd', 150000, 100, 12), (2, 'Pharma Ltd', 50000, 40, 10);
+INSERT INTO dbo.UMGoldRate (Carat, Rate) VALUES (24, 7200), (22, 6600), (18, 5400);
+INSERT INTO dbo.UMModelPort (ModeName) VALUES ('Growth model'), ('Income model');
+INSERT INTO dbo.UMModelFund (ModeID, FundID, FundType, IsSIP, Percentage, BSECode) VALUES
+  (1, 1, 'Equity', false, 60, 'BSE101'), (1, 4, 'Debt', false, 40, NULL), (1, 2, 'Equity', true, 70, 'BSE102'),
+  (1, 5, 'Debt', true, 30, 'BSE105'), (2, 4, 'Debt', false, 80, 'BSE104'), (2, 7, 'Equity', false, 20, NULL);
+INSERT INTO dbo.UMRiskProfQues (Question, Option1, Option2, Option3) VALUES
+  ('How long can you stay invested?', 'Under 3 years', '3 to 7 years', 'Over 7 years'),
+  ('How would you react to a 20% fall?', 'Sell', 'Hold', 'Buy more');

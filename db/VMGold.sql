@@ -854,6 +854,167 @@ RETURNS void LANGUAGE sql AS $$
   UPDATE dbo.UMMemb SET RiskProfID = $2 WHERE MembID = $1;
 $$;
 
+-- Ultra Tarang plans; their planning rows stand in UMGoalInvePlan with IsUltra --------------------
+CREATE TABLE dbo.UMUltraTarangPlanMast (
+  TarangPlanID serial PRIMARY KEY,
+  PlanRefeNumb text, CustName text, MembID integer, QuotationDate timestamp, DOB timestamp, Age integer,
+  SumAssured bigint, Term integer, InveSaviTerm integer, LumpSumAtEnd bigint, AnnuIncomeofSA bigint,
+  EquiAllo float8, DebAllo float8, ExpeEquiRetu float8, ExpeDebtRetu float8, RetEquiAllo float8,
+  RetDebAllo float8, RetExpeEquiRetu float8, RetExpeDebtRetu float8, RiskId integer, Sec80LimAva float8,
+  ITSlab float8, "1mthSIP" float8, "2mthSIP" float8, "3mthSIP" float8, IsmanCap boolean, ModelSIPID integer,
+  anulJApremincST float8, anulJApremincSTSecYr float8, anulJApremforTI float8, addSIPforJA float8,
+  TermInsuSA float8, SAinmuloflacs float8, TermInsurer integer, TermInsuProd integer, TermInsuProdName text,
+  TotalReqattheend float8, MaturityofJA float8, applprefix integer);
+
+CREATE FUNCTION dbo.spUltraTarangPlanMastSave(INOUT planid integer,
+  planrefenumb text, custname text, membid integer, quotationdate timestamp, dob timestamp, age integer,
+  sumassured bigint, term integer, invesaviterm integer, lumpsumatend bigint, annuincomeofsa bigint,
+  equiallo float8, deballo float8, expeequiretu float8, expedebtretu float8, retequiallo float8,
+  retdeballo float8, retexpeequiretu float8, retexpedebtretu float8, riskid integer, sec80limava float8,
+  itslab float8, "1mthsip" float8, "2mthsip" float8, "3mthsip" float8, ismancap boolean, modesip integer,
+  anuljapremincst float8, anuljapremincstsecyr float8, anuljapremforti float8, addsipforja float8,
+  terminsusa float8, sainmuloflacs float8, terminsurer integer, terminsuprod integer, terminsuprodname text,
+  totalreqattheend float8, maturityofja float8, applprefix integer)
+LANGUAGE plpgsql AS $$
+BEGIN
+  IF coalesce(planid, 0) = 0 THEN
+    INSERT INTO dbo.UMUltraTarangPlanMast (
+      PlanRefeNumb, CustName, MembID, QuotationDate, DOB, Age, SumAssured, Term, InveSaviTerm, LumpSumAtEnd,
+      AnnuIncomeofSA, EquiAllo, DebAllo, ExpeEquiRetu, ExpeDebtRetu, RetEquiAllo, RetDebAllo,
+      RetExpeEquiRetu, RetExpeDebtRetu, RiskId, Sec80LimAva, ITSlab, "1mthSIP", "2mthSIP", "3mthSIP",
+      IsmanCap, ModelSIPID, anulJApremincST, anulJApremincSTSecYr, anulJApremforTI, addSIPforJA, TermInsuSA,
+      SAinmuloflacs, TermInsurer, TermInsuProd, TermInsuProdName, TotalReqattheend, MaturityofJA, applprefix)
+    VALUES (
+      $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15, $16, $17, $18, $19, $20, $21, $22, $23,
+      $24, $25, $26, $27, $28, $29, $30, $31, $32, $33, $34, $35, $36, $37, $38, $39, $40)
+    RETURNING UMUltraTarangPlanMast.TarangPlanID INTO planid;
+  ELSE
+    UPDATE dbo.UMUltraTarangPlanMast u SET
+      PlanRefeNumb = $2, CustName = $3, MembID = $4, QuotationDate = $5, DOB = $6, Age = $7, SumAssured = $8,
+      Term = $9, InveSaviTerm = $10, LumpSumAtEnd = $11, AnnuIncomeofSA = $12, EquiAllo = $13, DebAllo = $14,
+      ExpeEquiRetu = $15, ExpeDebtRetu = $16, RetEquiAllo = $17, RetDebAllo = $18, RetExpeEquiRetu = $19,
+      RetExpeDebtRetu = $20, RiskId = $21, Sec80LimAva = $22, ITSlab = $23, "1mthSIP" = $24, "2mthSIP" = $25,
+      "3mthSIP" = $26, IsmanCap = $27, ModelSIPID = $28, anulJApremincST = $29, anulJApremincSTSecYr = $30,
+      anulJApremforTI = $31, addSIPforJA = $32, TermInsuSA = $33, SAinmuloflacs = $34, TermInsurer = $35,
+      TermInsuProd = $36, TermInsuProdName = $37, TotalReqattheend = $38, MaturityofJA = $39,
+      applprefix = $40
+    WHERE u.TarangPlanID = $1;
+  END IF;
+END $$;
+
+-- Three result sets: the plan's master row, its planning rows, and those rows with their funds' names and
+-- categories.
+CREATE FUNCTION dbo.spUltraTarangPlanDetails(planid integer DEFAULT NULL)
+RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+DECLARE c_plan refcursor; c_planning refcursor; c_funds refcursor;
+BEGIN
+  OPEN c_plan FOR SELECT TarangPlanID AS "TarangPlanID",
+      PlanRefeNumb AS "PlanRefeNumb", CustName AS "CustName", MembID AS "MembID",
+      QuotationDate AS "QuotationDate", DOB AS "DOB", Age AS "Age", SumAssured AS "SumAssured",
+      Term AS "Term", InveSaviTerm AS "InveSaviTerm", LumpSumAtEnd AS "LumpSumAtEnd",
+      AnnuIncomeofSA AS "AnnuIncomeofSA", EquiAllo AS "EquiAllo", DebAllo AS "DebAllo",
+      ExpeEquiRetu AS "ExpeEquiRetu", ExpeDebtRetu AS "ExpeDebtRetu", RetEquiAllo AS "RetEquiAllo",
+      RetDebAllo AS "RetDebAllo", RetExpeEquiRetu AS "RetExpeEquiRetu", RetExpeDebtRetu AS "RetExpeDebtRetu",
+      RiskId AS "RiskId", Sec80LimAva AS "Sec80LimAva", ITSlab AS "ITSlab", "1mthSIP" AS "1mthSIP",
+      "2mthSIP" AS "2mthSIP", "3mthSIP" AS "3mthSIP", IsmanCap AS "IsmanCap", ModelSIPID AS "ModelSIPID",
+      anulJApremincST AS "anulJApremincST", anulJApremincSTSecYr AS "anulJApremincSTSecYr",
+      anulJApremforTI AS "anulJApremforTI", addSIPforJA AS "addSIPforJA", TermInsuSA AS "TermInsuSA",
+      SAinmuloflacs AS "SAinmuloflacs", TermInsurer AS "TermInsurer", TermInsuProd AS "TermInsuProd",
+      TermInsuProdName AS "TermInsuProdName", TotalReqattheend AS "TotalReqattheend",
+      MaturityofJA AS "MaturityofJA", applprefix AS "applprefix"
+    FROM dbo.UMUltraTarangPlanMast WHERE TarangPlanID = $1;
+  RETURN NEXT c_plan;
+  OPEN c_planning FOR SELECT InvePlanID AS "InvePlanID", FundID AS "FundID", InveEqui AS "InveEqui",
+      InveDebt AS "InveDebt", Type AS "Type", Remark AS "Remark", IsUltra AS "isUltrataranplan"
+    FROM dbo.UMGoalInvePlan WHERE PlanID = $1 AND IsUltra ORDER BY InvePlanID;
+  RETURN NEXT c_planning;
+  OPEN c_funds FOR SELECT p.FundID AS "FundID", f.FundName AS "FundName", f.FundCate AS "FundCate",
+      p.InveEqui AS "InveEqui", p.InveDebt AS "InveDebt"
+    FROM dbo.UMGoalInvePlan p LEFT JOIN dbo.UMFund f ON f.FundID = p.FundID
+    WHERE p.PlanID = $1 AND p.IsUltra ORDER BY p.InvePlanID;
+  RETURN NEXT c_funds;
+END $$;
+
+-- Clears an Ultra Tarang plan's planning rows before they are written again.
+CREATE FUNCTION dbo.spUltraTarangUpdateDelete(planid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMGoalInvePlan WHERE PlanID = $1 AND IsUltra;
+$$;
+
+CREATE FUNCTION dbo.spUltraTarangPlanningDelete(planid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMGoalInvePlan WHERE PlanID = $1 AND IsUltra;
+  DELETE FROM dbo.UMUltraTarangPlanMast WHERE TarangPlanID = $1;
+$$;
+
+CREATE FUNCTION dbo.spUltraGoalPlanQuotNoDuplCheck(planid integer, planrefenumb text)
+RETURNS integer LANGUAGE sql AS $$
+  SELECT CASE WHEN EXISTS (SELECT 1 FROM dbo.UMUltraTarangPlanMast WHERE PlanRefeNumb = $2 AND TarangPlanID <> $1)
+    THEN 1 ELSE 0 END;
+$$;
+
+-- Goal folio fund mapping ------------------------------------------------------------------------
+CREATE TABLE dbo.UMGoalSchemMapp (MappID serial PRIMARY KEY,
+  PlanID integer REFERENCES dbo.UMGoalPlanMast ON DELETE CASCADE, FoliID integer, InvestTypeID integer,
+  InvestType text);
+
+-- The plan's MF, life, fixed and stock holdings, each with the member's folios it can map to (same fund,
+-- same product, any deposit, any stock) and Mapped = 1 where the plan maps it. scenid is not used.
+CREATE FUNCTION dbo.spFolioFundDetailsGet(planid integer, scenid integer DEFAULT 0)
+RETURNS SETOF refcursor LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+DECLARE c_mf refcursor; c_life refcursor; c_fix refcursor; c_stock refcursor;
+BEGIN
+  OPEN c_mf FOR SELECT g.ExisInveID AS "Investtypeid", 'MF' AS "Investtype", m.FoliID AS "FoliID",
+      f.FundName AS "FundName", m.PresAUM AS "PresAUM",
+      CASE WHEN s.MappID IS NULL THEN 0 ELSE 1 END AS "Mapped"
+    FROM dbo.UMGoalInveMF g JOIN dbo.UMGoalPlanMast p ON p.PlanID = g.PlanID
+    JOIN dbo.UMMembMF m ON m.MembID = p.MembID AND m.FundID = g.FundID LEFT JOIN dbo.UMFund f ON f.FundID = g.FundID
+    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'MF' AND s.FoliID = m.FoliID
+    WHERE g.PlanID = $1 ORDER BY g.ExisInveID, m.FoliID;
+  RETURN NEXT c_mf;
+  OPEN c_life FOR SELECT g.ExisInveID AS "Investtypeid", 'Life' AS "Investtype", m.PoliKey AS "FoliID",
+      m.ProdName AS "ProdName", m.EstiRetuAmou AS "EstiRetuAmou",
+      CASE WHEN s.MappID IS NULL THEN 0 ELSE 1 END AS "Mapped"
+    FROM dbo.UMGoalInveLife g JOIN dbo.UMGoalPlanMast p ON p.PlanID = g.PlanID
+    JOIN dbo.UMMembLife m ON m.MembID = p.MembID AND m.ProdID = g.ProdID
+    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Life' AND s.FoliID = m.PoliKey
+    WHERE g.PlanID = $1 ORDER BY g.ExisInveID, m.PoliKey;
+  RETURN NEXT c_life;
+  OPEN c_fix FOR SELECT g.ExisInveID AS "Investtypeid", 'Fixed' AS "Investtype", m.FixID AS "FoliID",
+      m.InveDesc AS "InveDesc", m.InveAmou AS "InveAmou",
+      CASE WHEN s.MappID IS NULL THEN 0 ELSE 1 END AS "Mapped"
+    FROM dbo.UMGoalInveFix g JOIN dbo.UMGoalPlanMast p ON p.PlanID = g.PlanID
+    JOIN dbo.UMMembFix m ON m.MembID = p.MembID
+    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Fixed' AND s.FoliID = m.FixID
+    WHERE g.PlanID = $1 ORDER BY g.ExisInveID, m.FixID;
+  RETURN NEXT c_fix;
+  OPEN c_stock FOR SELECT g.ExisInveID AS "Investtypeid", 'Stock' AS "Investtype", m.TranID AS "FoliID",
+      m.InveDesc AS "InveDesc", m.InveAmou AS "InveAmou",
+      CASE WHEN s.MappID IS NULL THEN 0 ELSE 1 END AS "Mapped"
+    FROM dbo.UMGoalInveStock g JOIN dbo.UMGoalPlanMast p ON p.PlanID = g.PlanID
+    JOIN dbo.UMMembStock m ON m.MembID = p.MembID
+    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Stock' AND s.FoliID = m.TranID
+    WHERE g.PlanID = $1 ORDER BY g.ExisInveID, m.TranID;
+  RETURN NEXT c_stock;
+END $$;
+
+CREATE FUNCTION dbo.spGoalPlanMastUpdate(planid integer, mappdate timestamp, reviewdate timestamp, ismapped boolean)
+RETURNS void LANGUAGE sql AS $$
+  UPDATE dbo.UMGoalPlanMast SET MappDate = $2, ReviewDate = $3, MappStatus = $4 WHERE PlanID = $1;
+$$;
+
+CREATE FUNCTION dbo.spGoalSchemMappDelete(planid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMGoalSchemMapp WHERE PlanID = $1;
+$$;
+
+CREATE FUNCTION dbo.spGoalSchemMappSave(planid integer, foliid integer, investtypeid integer, investtype text)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMGoalSchemMapp (PlanID, FoliID, InvestTypeID, InvestType) VALUES ($1, $2, $3, $4);
+$$;
+
 -- Seed rows of reference data that no job of the layer writes ----------------------------------
 INSERT INTO dbo.UMRiskAppe (RiskAppeDesc, Equity, Balanced, Debt) VALUES
   ('Conservative', 20, 30, 50), ('Moderate', 50, 30, 20), ('Aggressive', 80, 10, 10);

@@ -1,0 +1,137 @@
+using System;
+using System.Data;
+using System.Linq;
+using Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF;
+using Xunit;
+
+namespace Backend.Tests
+{
+	public class UltraTarangAndFolioTests
+	{
+		private readonly GoalBasePlanningMaster goals = new GoalBasePlanningMaster(StandIn.NewDataLib());
+		private readonly GoalFolioFundMappingMaster folios = new GoalFolioFundMappingMaster(StandIn.NewDataLib());
+
+		private static int SaveNewUltra(Func<DataRow, DataSet, int> save, DataSet blank, string number)
+		{
+			DataRow plan = blank.Tables["UltratTarangPlan"].NewRow();
+			plan["PlanRefeNumb"] = number;
+			plan["CustName"] = "Vikram Sen";
+			plan["MembID"] = 2;
+			plan["SumAssured"] = 2500000L;
+			plan["1mthSIP"] = 5000.0;
+			plan["IsmanCap"] = false;
+			DataTable planning = blank.Tables["InvePlanning"];
+			GoalPlanningTests.Add(planning, "FundID", 1, "InveEqui", 3000, "InveDebt", 0, "Type", "SIP", "isUltrataranplan", true);
+			GoalPlanningTests.Add(planning, "FundID", 4, "InveEqui", 0, "InveDebt", 2000, "Type", "SIP", "isUltrataranplan", true);
+			return save(plan, blank);
+		}
+
+		private static long GoalPlanningRows()
+		{
+			return (long)StandIn.Scalar("SELECT count(*) FROM VMGold.dbo.UMGoalInvePlan WHERE NOT IsUltra");
+		}
+
+		[Fact]
+		public void UltraTarangPlanSavesLoadsAndSavesAgain()
+		{
+			GoalPlanningTests.SaveNew(goals, StandIn.Unique("G"));
+			long goalRows = GoalPlanningRows();
+			string number = StandIn.Unique("T");
+			int id = SaveNewUltra(goals.SaveUltraTarangPlanMast, goals.GetUltraDetailData(null), number);
+
+			DataSet plan = goals.GetUltraDetailData(id);
+			DataRow master = plan.Tables["UltratTarangPlan"].Rows[0];
+			Assert.Equal(new object[] { number, 2500000L, 5000.0 }, new[] { master["PlanRefeNumb"], master["SumAssured"], master["1mthSIP"] });
+			Assert.Equal(new object[] { 3000.0, 0.0 }, GoalPlanningTests.Column(plan.Tables["InvePlanning"], "InveEqui"));
+			Assert.Equal(new object[] { "Growth Equity Fund", "Income Debt Fund" }, GoalPlanningTests.Column(plan.Tables["InvePlanningMC"], "FundName"));
+
+			plan.Tables["InvePlanning"].Rows[1]["InveDebt"] = 2500;
+			master["CustName"] = "Vikram K. Sen";
+			Assert.Equal(id, goals.SaveUltraTarangPlanMast(master, plan));
+
+			DataSet saved = goals.GetUltraDetailData(id);
+			Assert.Equal("Vikram K. Sen", saved.Tables["UltratTarangPlan"].Rows[0]["CustName"]);
+			Assert.Equal(new object[] { 0.0, 2500.0 }, GoalPlanningTests.Column(saved.Tables["InvePlanning"], "InveDebt"));
+			Assert.Equal(goalRows, GoalPlanningRows());
+		}
+
+		[Fact]
+		public void UltraTarangDuplicateCheckAndDelete()
+		{
+			string number = StandIn.Unique("T");
+			int id = SaveNewUltra(goals.SaveUltraTarangPlanMast, goals.GetUltraDetailData(null), number);
+
+			Assert.True(new UltraTarangPlanning(StandIn.NewDataLib()).IsDupQuotation(number, 0));
+			Assert.False(new UltraTarangPlanning(StandIn.NewDataLib()).IsDupQuotation(number, id));
+			Assert.True(new UltraTarangPlanning(StandIn.NewDataLib()).DeleteMasterDetail(id));
+
+			DataSet gone = goals.GetUltraDetailData(id);
+			Assert.Empty(gone.Tables["UltratTarangPlan"].Rows);
+			Assert.Empty(gone.Tables["InvePlanning"].Rows);
+		}
+
+		private static DataSet Mapping(DataSet holdings, params string[] tables)
+		{
+			DataTable mapping = new DataTable("FolioFundDetails");
+			mapping.Columns.Add("FoliID");
+			mapping.Columns.Add("Investtypeid");
+			mapping.Columns.Add("Investtype");
+			foreach (string table in tables)
+			{
+				DataRow holding = holdings.Tables[table].Rows[0];
+				mapping.Rows.Add(holding["FoliID"], holding["Investtypeid"], holding["Investtype"]);
+			}
+			DataSet detail = new DataSet();
+			detail.Tables.Add(mapping);
+			return detail;
+		}
+
+		[Fact]
+		public void FolioMappingSetsThePlanDatesAndLoadsBack()
+		{
+			int id = GoalPlanningTests.SaveNew(goals, StandIn.Unique("G"));
+			DataSet holdings = folios.GetDetailData(id, 0);
+			Assert.Equal(new object[] { 1 }, GoalPlanningTests.Column(holdings.Tables["ExistMappInvInMF"], "FoliID"));
+			Assert.Equal(new object[] { "Endowment Plus" }, GoalPlanningTests.Column(holdings.Tables["ExistMappInvInLifeInsurance"], "ProdName"));
+			DataRow plan = goals.GetMasterRow(id);
+			plan["MappDate"] = new DateTime(2026, 8, 1);
+			plan["ReviewDate"] = new DateTime(2027, 8, 1);
+
+			Assert.Equal(id, folios.SaveMasterDetail(plan, Mapping(holdings, "ExistMappInvInMF", "ExistMappInvInLifeInsurance")));
+
+			DataRow mapped = goals.GetMasterRow(id);
+			Assert.Equal(new object[] { new DateTime(2026, 8, 1), new DateTime(2027, 8, 1), true },
+				new[] { mapped["MappDate"], mapped["ReviewDate"], mapped["MappStatus"] });
+			DataSet loaded = folios.GetDetailData(id, 0);
+			Assert.Equal(new object[] { 1 }, GoalPlanningTests.Column(loaded.Tables["ExistMappInvInMF"], "Mapped"));
+			Assert.Equal(new object[] { 1 }, GoalPlanningTests.Column(loaded.Tables["ExistMappInvInLifeInsurance"], "Mapped"));
+			Assert.Equal(new object[] { 0 }, GoalPlanningTests.Column(loaded.Tables["ExistMappInvInFixInv"], "Mapped"));
+
+			folios.SaveMasterDetail(plan, Mapping(loaded, "ExistMappInvInStock"));
+			DataSet again = folios.GetDetailData(id, 0);
+			Assert.Equal(new object[] { 0 }, GoalPlanningTests.Column(again.Tables["ExistMappInvInMF"], "Mapped"));
+			Assert.Equal(new object[] { 1 }, GoalPlanningTests.Column(again.Tables["ExistMappInvInStock"], "Mapped"));
+		}
+
+		private static string Flat(DataSet data)
+		{
+			return string.Join("\n", data.Tables.Cast<DataTable>().SelectMany(t => t.Rows.Cast<DataRow>()
+				.Select(r => t.TableName + ":" + string.Join("|", r.ItemArray))));
+		}
+
+		[Fact]
+		public void FolioMasterGivesWhatTheGoalMasterGives()
+		{
+			int ultra = SaveNewUltra(folios.SaveUltraTarangPlanMast, folios.GetUltraDetailData(null), StandIn.Unique("T"));
+			Assert.Equal(Flat(goals.GetUltraDetailData(ultra)), Flat(folios.GetUltraDetailData(ultra)));
+			Assert.Equal(2, folios.GetUltraDetailData(ultra).Tables["InvePlanning"].Rows.Count);
+
+			int goal = GoalPlanningTests.SaveNew(goals, StandIn.Unique("G"));
+			Assert.Equal(Flat(goals.GetDetailDataCS(goal, 0)), Flat(folios.GetDetailDataCS(goal, 0)));
+			Assert.NotEmpty(folios.GetDetailDataCS(goal, 0).Tables["GoalList"].Rows);
+
+			folios.SaveUserRiskProfileDetail(1, 2);
+			Assert.Equal(2, StandIn.Scalar("SELECT RiskProfID FROM VMGold.dbo.UMMemb WHERE MembID = 1"));
+		}
+	}
+}

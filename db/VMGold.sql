@@ -1015,6 +1015,94 @@ RETURNS void LANGUAGE sql AS $$
   INSERT INTO dbo.UMGoalSchemMapp (PlanID, FoliID, InvestTypeID, InvestType) VALUES ($1, $2, $3, $4);
 $$;
 
+-- Customised withdrawal plans --------------------------------------------------------------------
+CREATE TABLE dbo.UMCWPMast (
+  CWPID serial PRIMARY KEY, CWPProposalNo text, CWPDATE timestamp, CustID integer, CustName text, FundID integer,
+  AMCID integer, FoliID integer, FundFoliVal text, FundValue numeric, AsOn text, InvestYears integer,
+  GrowthRate numeric, InvestMode text, InvestRequiAmt float8, ModiBy integer, IsAutoReedeme boolean);
+CREATE TABLE dbo.UMCWPDeta (
+  CWPWithDrawalRuleID serial PRIMARY KEY, CWPID integer REFERENCES dbo.UMCWPMast ON DELETE CASCADE,
+  PoliKey integer, WithdrawalDate text, QuotNo text);
+-- Withdrawals processed for the plans; no job of the layer writes them.
+CREATE TABLE dbo.UMCWPProcess (
+  ProcessRowID serial PRIMARY KEY, CWPProcessID bigint, CWPID integer, ProcessDate timestamp, CustName text,
+  Amount numeric, Status text);
+
+-- No ID: the list of plans; with an ID: the list row of that plan alone.
+CREATE FUNCTION dbo.spGetCWPData(cwpid integer DEFAULT NULL)
+RETURNS TABLE ("CWPID" integer, "CWPProposalNo" text, "CWPDATE" timestamp, "CustName" text, "FundFoliVal" text,
+  "FundValue" numeric) LANGUAGE sql AS $$
+  SELECT CWPID, CWPProposalNo, CWPDATE, CustName, FundFoliVal, FundValue FROM dbo.UMCWPMast
+  WHERE $1 IS NULL OR CWPID = $1 ORDER BY CWPID;
+$$;
+
+CREATE FUNCTION dbo.spCWPMastGetRow(cwpid integer)
+RETURNS TABLE ("CWPID" integer, "CWPProposalNo" text, "CWPDATE" timestamp, "CustID" integer, "CustName" text,
+  "FundID" integer, "AMCID" integer, "FoliID" integer, "FundFoliVal" text, "FundValue" numeric, "AsOn" text,
+  "InvestYears" integer, "GrowthRate" numeric, "InvestMode" text, "InvestRequiAmt" float8, "ModiBy" integer,
+  "IsAutoReedeme" boolean) LANGUAGE sql AS $$
+  SELECT CWPID, CWPProposalNo, CWPDATE, CustID, CustName, FundID, AMCID, FoliID, FundFoliVal, FundValue, AsOn,
+    InvestYears, GrowthRate, InvestMode, InvestRequiAmt, ModiBy, IsAutoReedeme FROM dbo.UMCWPMast WHERE CWPID = $1;
+$$;
+
+-- RowStatus 2 (Edit): the save deletes every rule and writes back the New and Edit rows.
+CREATE FUNCTION dbo.spCWPDetaGet(cwpid integer)
+RETURNS TABLE ("CWPWithDrawalRuleID" integer, "CWPID" integer, "PoliKey" integer, "Withdrawal Date" text,
+  "Quotation No" text, "RowStatus" integer) LANGUAGE sql AS $$
+  SELECT CWPWithDrawalRuleID, CWPID, PoliKey, WithdrawalDate, QuotNo, 2 FROM dbo.UMCWPDeta WHERE CWPID = $1
+  ORDER BY CWPWithDrawalRuleID;
+$$;
+
+CREATE FUNCTION dbo.spCWPMastSave(cwpproposalno text, cwpdate timestamp, custid integer, custname text,
+  fundid integer, amcid integer, foliid integer, fundfolival text, fundvalue numeric, ason text,
+  investyears integer, growthrate numeric, investmode text, investrequiamt float8, userid integer,
+  INOUT cwpid integer, isautoreedeme boolean)
+LANGUAGE plpgsql AS $$
+BEGIN
+  IF coalesce(cwpid, 0) = 0 THEN
+    INSERT INTO dbo.UMCWPMast (CWPProposalNo, CWPDATE, CustID, CustName, FundID, AMCID, FoliID, FundFoliVal,
+      FundValue, AsOn, InvestYears, GrowthRate, InvestMode, InvestRequiAmt, ModiBy, IsAutoReedeme)
+    VALUES ($1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15, $17)
+    RETURNING UMCWPMast.CWPID INTO cwpid;
+  ELSE
+    UPDATE dbo.UMCWPMast c SET CWPProposalNo = $1, CWPDATE = $2, CustID = $3, CustName = $4, FundID = $5,
+      AMCID = $6, FoliID = $7, FundFoliVal = $8, FundValue = $9, AsOn = $10, InvestYears = $11, GrowthRate = $12,
+      InvestMode = $13, InvestRequiAmt = $14, ModiBy = $15, IsAutoReedeme = $17
+    WHERE c.CWPID = $16;
+  END IF;
+END $$;
+
+CREATE FUNCTION dbo.spCWPDetaDelete(cwpid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMCWPDeta WHERE CWPID = $1;
+$$;
+
+CREATE FUNCTION dbo.spCWPDetaSave(polikey integer, withdrawaldate text, quotno text, cwpid integer,
+  cwpwithdrawalruleid integer)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMCWPDeta (CWPID, PoliKey, WithdrawalDate, QuotNo) VALUES ($4, $1, $2, $3);
+$$;
+
+CREATE FUNCTION dbo.spCWPDelete(primarykey integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMCWPMast WHERE CWPID = $1;
+$$;
+
+-- A page (1-based) of a process's withdrawals in the date range; whereclause is a condition on the
+-- processed rows that the caller hands in as SQL and is run as given.
+CREATE FUNCTION dbo.spGetCWPProcessData(cwpprocessid bigint, fromdate timestamp, todate timestamp,
+  pagesize integer, currentpage integer, whereclause text)
+RETURNS TABLE ("ProcessRowID" integer, "CWPProcessID" bigint, "CWPID" integer, "ProcessDate" timestamp,
+  "CustName" text, "Amount" numeric, "Status" text)
+LANGUAGE plpgsql AS $$
+BEGIN
+  RETURN QUERY EXECUTE format('SELECT ProcessRowID, CWPProcessID, CWPID, ProcessDate, CustName, Amount, Status '
+    'FROM dbo.UMCWPProcess WHERE CWPProcessID = $1 AND ProcessDate BETWEEN $2 AND $3 %s '
+    'ORDER BY ProcessDate, ProcessRowID LIMIT $4 OFFSET ($5 - 1) * $4',
+    CASE WHEN coalesce(whereclause, '') = '' THEN '' ELSE 'AND (' || whereclause || ')' END)
+  USING cwpprocessid, fromdate, todate, pagesize, currentpage;
+END $$;
+
 -- Seed rows of reference data that no job of the layer writes ----------------------------------
 INSERT INTO dbo.UMRiskAppe (RiskAppeDesc, Equity, Balanced, Debt) VALUES
   ('Conservative', 20, 30, 50), ('Moderate', 50, 30, 20), ('Aggressive', 80, 10, 10);
@@ -1041,3 +1129,8 @@ INSERT INTO dbo.UMModelFund (ModeID, FundID, FundType, IsSIP, Percentage, BSECod
 INSERT INTO dbo.UMRiskProfQues (Question, Option1, Option2, Option3) VALUES
   ('How long can you stay invested?', 'Under 3 years', '3 to 7 years', 'Over 7 years'),
   ('How would you react to a 20% fall?', 'Sell', 'Hold', 'Buy more');
+INSERT INTO dbo.UMCWPProcess (CWPProcessID, CWPID, ProcessDate, CustName, Amount, Status) VALUES
+  (1, NULL, '2026-01-05', 'Asha Rao', 10000, 'Done'), (1, NULL, '2026-02-05', 'Asha Rao', 10000, 'Done'),
+  (1, NULL, '2026-03-05', 'Asha Rao', 10000, 'Failed'), (1, NULL, '2026-04-05', 'Vikram Sen', 5000, 'Done'),
+  (1, NULL, '2026-05-05', 'Vikram Sen', 5000, 'Done'), (1, NULL, '2026-06-05', 'Vikram Sen', 5000, 'Done'),
+  (2, NULL, '2026-02-10', 'Meera Shah', 8000, 'Done'), (1, NULL, '2025-12-05', 'Asha Rao', 10000, 'Done');

@@ -1103,6 +1103,134 @@ BEGIN
   USING cwpprocessid, fromdate, todate, pagesize, currentpage;
 END $$;
 
+-- Lead generator and communication panel --------------------------------------------------------
+-- Customers (FamiHeadID: the head of the customer's family, null for a head; RMUserID: the user who
+-- serves the customer) and their policies; no job of the layer writes them.
+CREATE TABLE dbo.UMCust (CustID serial PRIMARY KEY, CustName text, City text, Age integer, Income integer,
+  FamiHeadID integer, RMUserID integer);
+CREATE TABLE dbo.UMPoli (PoliKey serial PRIMARY KEY, CustID integer, ProdID integer, PoliDate timestamp,
+  Premium integer);
+CREATE TABLE dbo.UMLeadQueryMast (LeadQueryID serial PRIMARY KEY, QueryRefNo text, QueryDate timestamp,
+  QueryNotes text, ModiBy integer);
+CREATE TABLE dbo.UMLeadQueryDeta (LeadQueryDetaID serial PRIMARY KEY,
+  LeadQueryID integer REFERENCES dbo.UMLeadQueryMast ON DELETE CASCADE, SectionID integer, CriteriaID integer,
+  IsFamiLeve boolean, CritVal1 text, CritVal2 text);
+-- The leads a query found.
+CREATE TABLE dbo.UMLeadGeneData (QueryID integer REFERENCES dbo.UMLeadQueryMast ON DELETE CASCADE,
+  CustID integer, PRIMARY KEY (QueryID, CustID));
+
+CREATE FUNCTION dbo.spLeadQuerySave(queryrefno text, querydate timestamp, querynotes text, userid integer,
+  INOUT leadqueryid integer)
+LANGUAGE plpgsql AS $$
+BEGIN
+  IF coalesce(leadqueryid, 0) = 0 THEN
+    INSERT INTO dbo.UMLeadQueryMast (QueryRefNo, QueryDate, QueryNotes, ModiBy) VALUES ($1, $2, $3, $4)
+    RETURNING UMLeadQueryMast.LeadQueryID INTO leadqueryid;
+  ELSE
+    UPDATE dbo.UMLeadQueryMast q SET QueryRefNo = $1, QueryDate = $2, QueryNotes = $3, ModiBy = $4
+    WHERE q.LeadQueryID = $5;
+  END IF;
+END $$;
+
+CREATE FUNCTION dbo.spLeadQueryMastGetRow(leadqueryid integer)
+RETURNS TABLE ("LeadQueryID" integer, "QueryRefNo" text, "QueryDate" timestamp, "QueryNotes" text,
+  "ModiBy" integer) LANGUAGE sql AS $$
+  SELECT LeadQueryID, QueryRefNo, QueryDate, QueryNotes, ModiBy FROM dbo.UMLeadQueryMast WHERE LeadQueryID = $1;
+$$;
+
+-- RowStatus 1 (new): the save clears the query's criteria and writes the rows back.
+CREATE FUNCTION dbo.spLeadQueryDetaGet(leadqueryid integer)
+RETURNS TABLE ("LeadQueryDetaID" integer, "SectionID" integer, "CriteriaID" integer, "IsFamiLeve" boolean,
+  "CritVal1" text, "CritVal2" text, "RowStatus" integer) LANGUAGE sql AS $$
+  SELECT LeadQueryDetaID, SectionID, CriteriaID, IsFamiLeve, CritVal1, CritVal2, 1 FROM dbo.UMLeadQueryDeta
+  WHERE LeadQueryID = $1 ORDER BY LeadQueryDetaID;
+$$;
+
+CREATE FUNCTION dbo.spLeadQueryDetaSave(leadqueryid integer, sectionid integer, criteriaid integer,
+  isfamileve boolean, critval1 text, critval2 text, leadquerydetaid integer)
+RETURNS void LANGUAGE sql AS $$
+  INSERT INTO dbo.UMLeadQueryDeta (LeadQueryID, SectionID, CriteriaID, IsFamiLeve, CritVal1, CritVal2)
+  VALUES ($1, $2, $3, $4, $5, $6);
+$$;
+
+-- Clears a query's criteria before they are written again.
+CREATE FUNCTION dbo.spLeadQueryDelete(leadqueryid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMLeadQueryDeta WHERE LeadQueryID = $1;
+$$;
+
+-- Deletes the whole query: master, criteria and leads.
+CREATE FUNCTION dbo.spLeadDetaDelete(leadqueryid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMLeadQueryMast WHERE LeadQueryID = $1;
+$$;
+
+CREATE FUNCTION dbo.spDeleteLeadGeneratorData(queryid integer)
+RETURNS void LANGUAGE sql AS $$
+  DELETE FROM dbo.UMLeadGeneData WHERE QueryID = $1;
+$$;
+
+-- The where-conditions are SQL that the caller hands in, run as given over the customers and their
+-- policies (CustID, CustName, City, Age, Income, FamiHeadID, RMUserID, PoliKey, ProdID, PoliDate, Premium).
+-- The simple level selects the leads: customers (family heads only with isgrouphead = 1) holding a
+-- policy of the product (any product for 0) dated on or after polidate (any date when empty).
+CREATE FUNCTION dbo.spSetLeadGeneLowLevelQuery(isgrouphead integer, queryid integer, prodid integer,
+  polidate text, wherecondi text)
+RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+  EXECUTE format('INSERT INTO dbo.UMLeadGeneData (QueryID, CustID) SELECT DISTINCT $1, CustID FROM '
+    '(SELECT c.*, p.PoliKey, p.ProdID, p.PoliDate, p.Premium FROM dbo.UMCust c JOIN dbo.UMPoli p ON p.CustID = c.CustID) l '
+    'WHERE ($2 = 0 OR ProdID = $2) AND ($3 IS NULL OR PoliDate >= $3) AND ($4 <> 1 OR FamiHeadID IS NULL) %s',
+    CASE WHEN coalesce(wherecondi, '') = '' THEN '' ELSE 'AND (' || wherecondi || ')' END)
+  USING queryid, prodid, nullif(polidate, '')::timestamp, isgrouphead;
+END $$;
+
+-- The medium level keeps the leads for which a customer meets the condition: the lead itself, or with
+-- isfamileve anyone of the lead's family.
+CREATE FUNCTION dbo.spSetLeadGeneMediLevelQuery(isgrouphead boolean, queryid integer, isfamileve boolean,
+  wherecondi text)
+RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+  EXECUTE format('DELETE FROM dbo.UMLeadGeneData d USING dbo.UMCust lead WHERE d.QueryID = $1 '
+    'AND lead.CustID = d.CustID AND NOT EXISTS (SELECT 1 FROM (SELECT c.*, p.PoliKey, p.ProdID, p.PoliDate, '
+    'p.Premium FROM dbo.UMCust c LEFT JOIN dbo.UMPoli p ON p.CustID = c.CustID) l WHERE (l.CustID = d.CustID '
+    'OR $2 AND coalesce(l.FamiHeadID, l.CustID) = coalesce(lead.FamiHeadID, lead.CustID)) AND (%s))', wherecondi)
+  USING queryid, isfamileve;
+END $$;
+
+-- The complex level keeps the leads that meet the condition themselves.
+CREATE FUNCTION dbo.spSetLeadGeneCompLevelQuery(isgrouphead boolean, queryid integer, wherecondi text)
+RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+  EXECUTE format('DELETE FROM dbo.UMLeadGeneData d WHERE d.QueryID = $1 AND NOT EXISTS (SELECT 1 FROM '
+    '(SELECT c.*, p.PoliKey, p.ProdID, p.PoliDate, p.Premium FROM dbo.UMCust c LEFT JOIN dbo.UMPoli p '
+    'ON p.CustID = c.CustID) l WHERE l.CustID = d.CustID AND (%s))', wherecondi)
+  USING queryid;
+END $$;
+
+-- A page (1-based) of the query's leads.
+CREATE FUNCTION dbo.spLeadGeneViewQueryData(queryid integer, pagesize integer, currentpage integer)
+RETURNS TABLE ("CustID" integer, "CustName" text, "City" text, "Age" integer, "Income" integer)
+LANGUAGE sql AS $$
+  SELECT c.CustID, c.CustName, c.City, c.Age, c.Income FROM dbo.UMLeadGeneData d
+  JOIN dbo.UMCust c ON c.CustID = d.CustID WHERE d.QueryID = $1
+  ORDER BY c.CustID LIMIT $2 OFFSET ($3 - 1) * $2;
+$$;
+
+-- A page (1-based) of the query's leads that the user serves, narrowed by the filter clause that the
+-- caller hands in as SQL over the lead's CustID, CustName, City, Age and Income.
+CREATE FUNCTION dbo.spCommunicationPanel_getdata(queryid integer, pagesize integer, currentpage integer,
+  filterclause text, userid integer)
+RETURNS TABLE ("CustID" integer, "CustName" text, "City" text, "Age" integer, "Income" integer)
+LANGUAGE plpgsql AS $$
+BEGIN
+  RETURN QUERY EXECUTE format('SELECT * FROM (SELECT c.CustID, c.CustName, c.City, c.Age, c.Income '
+    'FROM dbo.UMLeadGeneData d JOIN dbo.UMCust c ON c.CustID = d.CustID WHERE d.QueryID = $1 AND c.RMUserID = $2) l '
+    'WHERE %s ORDER BY CustID LIMIT $3 OFFSET ($4 - 1) * $3',
+    CASE WHEN coalesce(filterclause, '') = '' THEN 'true' ELSE filterclause END)
+  USING queryid, userid, pagesize, currentpage;
+END $$;
+
 -- Seed rows of reference data that no job of the layer writes ----------------------------------
 INSERT INTO dbo.UMRiskAppe (RiskAppeDesc, Equity, Balanced, Debt) VALUES
   ('Conservative', 20, 30, 50), ('Moderate', 50, 30, 20), ('Aggressive', 80, 10, 10);
@@ -1134,3 +1262,10 @@ INSERT INTO dbo.UMCWPProcess (CWPProcessID, CWPID, ProcessDate, CustName, Amount
   (1, NULL, '2026-03-05', 'Asha Rao', 10000, 'Failed'), (1, NULL, '2026-04-05', 'Vikram Sen', 5000, 'Done'),
   (1, NULL, '2026-05-05', 'Vikram Sen', 5000, 'Done'), (1, NULL, '2026-06-05', 'Vikram Sen', 5000, 'Done'),
   (2, NULL, '2026-02-10', 'Meera Shah', 8000, 'Done'), (1, NULL, '2025-12-05', 'Asha Rao', 10000, 'Done');
+INSERT INTO dbo.UMCust (CustName, City, Age, Income, FamiHeadID, RMUserID) VALUES
+  ('Anil Kumar', 'Pune', 45, 1800000, NULL, 7), ('Sunita Kumar', 'Pune', 42, 900000, 1, 7),
+  ('Rahul Mehta', 'Mumbai', 38, 2400000, NULL, 7), ('Priya Nair', 'Pune', 29, 700000, NULL, 8),
+  ('Deepak Joshi', 'Pune', 52, 3000000, NULL, 7), ('Kavya Joshi', 'Pune', 24, 0, 5, 8);
+INSERT INTO dbo.UMPoli (CustID, ProdID, PoliDate, Premium) VALUES
+  (1, 1, '2024-03-01', 25000), (2, 1, '2024-05-01', 12000), (3, 1, '2023-01-01', 40000),
+  (4, 1, '2025-02-01', 10000), (5, 1, '2024-08-01', 60000), (5, 2, '2022-01-01', 15000), (6, 2, '2025-01-01', 5000);

@@ -453,6 +453,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 parameters[5] = new SqlParameter("@CritVal2", SqlDbType.VarChar, 50); 
                 parameters[6] = new SqlParameter("@LeadQueryDetaID", SqlDbType.Int);
 
+                // Every criterion of the query was cleared above, so a row marked deleted is simply
+                // not written again.
                 foreach (DataRow dr in rows)
                 {
                     if (Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.NEW)
@@ -469,18 +471,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                         dataLibrary.ExecuteNonQuery(trans, CommandType.StoredProcedure, sp, parameters);
 
-                    }
-                    else if (Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.DELETED))
-                    {
-                        if (!Convert.IsDBNull(dr["LeadQueryDetaID"]))
-                        {
-                            if (Convert.ToInt32(dr["LeadQueryDetaID"]) != 0)
-                            {
-                                dataLibrary.ExecuteNonQuery(trans, CommandType.Text, "Execute " + Bralerio.Shared.VMGold.DBSettings.AppDBName(dataLibrary.DBInUse) + 
-                                    "." + Bralerio.Shared.VMGold.DBSettings.DBObjectOwner + 
-                                    ".spLeadQueryDelete " + Convert.ToInt32(dr["LeadQueryDetaID"]));
-                            }
-                        }
                     }
                 }
             }

@@ -407,6 +407,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 param[5] = new SqlParameter("@CritVal2", SqlDbType.VarChar, 50);
                 param[6] = new SqlParameter("@LeadQueryDetaID", SqlDbType.Int);
 
+                // Every criterion of the query was cleared above, so a row marked deleted is simply
+                // not written again.
                 foreach (DataRow dr in drs)
                 {
                     if (Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.NewRow) ||
@@ -422,19 +424,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 
                         dataLibrary.ExecuteNonQuery(trans, CommandType.StoredProcedure, spName, param);
-                    }
-                    else if (Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.DeletedRow))
-                    {
-                        if (dr["LeadQueryDetaID"] != DBNull.Value)
-                        {
-                            if (Convert.ToInt32(dr["LeadQueryDetaID"]) != 0)
-                            {
-                                dataLibrary.ExecuteNonQuery(trans, CommandType.Text, "Execute "
-                                + DBSettings.AppDBName(dataLibrary.DBInUse)
-                                + "." + DBSettings.DBObjectOwner
-                                + ".spLeadQueryDelete " + Convert.ToInt32(dr["LeadQueryDetaID"]));
-                            }
-                        }
                     }
                 }
             }

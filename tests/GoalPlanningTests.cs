@@ -22,11 +22,6 @@ namespace Backend.Tests
 			return row;
 		}
 
-		internal static object[] Column(DataTable table, string column)
-		{
-			return table.Rows.Cast<DataRow>().Select(r => r[column]).ToArray();
-		}
-
 		/// <summary>A new plan with one row in each existing investment, the two gold rows, one planning row,
 		/// one future recommendation and one customised goal.</summary>
 		internal static int SaveNew(GoalBasePlanningMaster master, string number)
@@ -70,21 +65,21 @@ namespace Backend.Tests
 			Assert.Equal(new object[] { number, "Asha Rao", 5000000.0, true, 1 },
 				new[] { plan["PlanRefeNumb"], plan["CustName"], plan["PresValu"], plan["GoalProt"], plan["ModeLSID"] });
 			DataSet detail = master.GetDetailData(id, 0);
-			Assert.Equal(new object[] { "Growth Equity Fund" }, Column(detail.Tables["ExistInvInMF"], "FundName"));
-			Assert.Equal(new object[] { "Endowment Plus" }, Column(detail.Tables["ExistInvInLifeInsurance"], "ProdName"));
-			Assert.Equal(new object[] { 200000.0 }, Column(detail.Tables["ExistInvInFixInv"], "InveAmou"));
-			Assert.Equal(new object[] { 10.0, 72000.0 }, Column(detail.Tables["ExistInvInGoal"], "Gold24Ct"));
-			Assert.Equal(new object[] { 0.0, 0.0 }, Column(detail.Tables["ExistInvInGoal"], "Gold18Ct"));
-			Assert.Equal(new object[] { "Infra Ltd" }, Column(detail.Tables["ExistInvInStock"], "InveDesc"));
-			Assert.Equal(new object[] { 900000.0 }, Column(detail.Tables["ExistInvInOther"], "InveAmou"));
-			Assert.Equal(new object[] { "Step up SIP" }, Column(detail.Tables["InvRecoFutu"], "Desc"));
-			Assert.Equal(new object[] { 2 }, Column(detail.Tables["InvePlanning"], "FundID"));
-			Assert.Equal(new object[] { "Higher studies" }, Column(detail.Tables["CustomizedGoalDetails"], "Purpose"));
-			Assert.Equal(new object[] { "MF", "Life", "Fixed", "Gold", "Stock", "Other" }, Column(detail.Tables["ActiSummary"], "InveType"));
+			Assert.Equal(new object[] { "Growth Equity Fund" }, StandIn.Column(detail.Tables["ExistInvInMF"], "FundName"));
+			Assert.Equal(new object[] { "Endowment Plus" }, StandIn.Column(detail.Tables["ExistInvInLifeInsurance"], "ProdName"));
+			Assert.Equal(new object[] { 200000.0 }, StandIn.Column(detail.Tables["ExistInvInFixInv"], "InveAmou"));
+			Assert.Equal(new object[] { 10.0, 72000.0 }, StandIn.Column(detail.Tables["ExistInvInGoal"], "Gold24Ct"));
+			Assert.Equal(new object[] { 0.0, 0.0 }, StandIn.Column(detail.Tables["ExistInvInGoal"], "Gold18Ct"));
+			Assert.Equal(new object[] { "Infra Ltd" }, StandIn.Column(detail.Tables["ExistInvInStock"], "InveDesc"));
+			Assert.Equal(new object[] { 900000.0 }, StandIn.Column(detail.Tables["ExistInvInOther"], "InveAmou"));
+			Assert.Equal(new object[] { "Step up SIP" }, StandIn.Column(detail.Tables["InvRecoFutu"], "Desc"));
+			Assert.Equal(new object[] { 2 }, StandIn.Column(detail.Tables["InvePlanning"], "FundID"));
+			Assert.Equal(new object[] { "Higher studies" }, StandIn.Column(detail.Tables["CustomizedGoalDetails"], "Purpose"));
+			Assert.Equal(new object[] { "MF", "Life", "Fixed", "Gold", "Stock", "Other" }, StandIn.Column(detail.Tables["ActiSummary"], "InveType"));
 			Assert.Equal(204000.0, detail.Tables["ActiSummary"].Rows[3]["Amount"]);
 			Assert.Equal(3, detail.Tables["GoldRate"].Rows.Count);
-			Assert.Equal(new object[] { 1, 4 }, Column(detail.Tables["LumpSumFundPer"], "FundID"));
-			Assert.Equal(new object[] { 2, 5 }, Column(detail.Tables["SIPFundPer"], "FundID"));
+			Assert.Equal(new object[] { 1, 4 }, StandIn.Column(detail.Tables["LumpSumFundPer"], "FundID"));
+			Assert.Equal(new object[] { 2, 5 }, StandIn.Column(detail.Tables["SIPFundPer"], "FundID"));
 			Assert.Equal(2, detail.Tables["ModelPortFolio"].Rows.Count);
 
 			detail.Tables["ExistInvInMF"].Rows[0]["PresAUM"] = 300000;
@@ -93,7 +88,7 @@ namespace Backend.Tests
 
 			Assert.Equal("Early retirement", master.GetMasterRow(id)["GoalTitl"]);
 			DataSet saved = master.GetDetailData(id, 0);
-			Assert.Equal(new object[] { 300000.0 }, Column(saved.Tables["ExistInvInMF"], "PresAUM"));
+			Assert.Equal(new object[] { 300000.0 }, StandIn.Column(saved.Tables["ExistInvInMF"], "PresAUM"));
 			foreach (string table in new[] { "ExistInvInLifeInsurance", "ExistInvInFixInv", "ExistInvInStock", "ExistInvInOther", "InvRecoFutu", "InvePlanning", "CustomizedGoalDetails" })
 			{
 				Assert.Single(saved.Tables[table].Rows);
@@ -108,11 +103,11 @@ namespace Backend.Tests
 
 			DataSet view = master.GetDetailDataCS(id, 0);
 
-			Assert.Equal(new object[] { "Higher studies" }, Column(view.Tables["GoalList"], "Purpose"));
-			Assert.Equal(new object[] { "MF", "Life", "Fixed", "Stock", "Other" }, Column(view.Tables["ExistingInvestments"], "InveType"));
-			Assert.Equal(new object[] { "Bluechip Equity Fund" }, Column(view.Tables["RecommendedInvestments"], "FundName"));
-			Assert.Equal(new object[] { "Bank deposit", "Endowment Plus" }, Column(view.Tables["ExistingInvestmentsMaturity"], "InveDesc"));
-			Assert.Equal(new object[] { "Step up SIP" }, Column(view.Tables["RecommendedSchemes"], "Desc"));
+			Assert.Equal(new object[] { "Higher studies" }, StandIn.Column(view.Tables["GoalList"], "Purpose"));
+			Assert.Equal(new object[] { "MF", "Life", "Fixed", "Stock", "Other" }, StandIn.Column(view.Tables["ExistingInvestments"], "InveType"));
+			Assert.Equal(new object[] { "Bluechip Equity Fund" }, StandIn.Column(view.Tables["RecommendedInvestments"], "FundName"));
+			Assert.Equal(new object[] { "Bank deposit", "Endowment Plus" }, StandIn.Column(view.Tables["ExistingInvestmentsMaturity"], "InveDesc"));
+			Assert.Equal(new object[] { "Step up SIP" }, StandIn.Column(view.Tables["RecommendedSchemes"], "Desc"));
 		}
 
 		[Fact]
@@ -147,8 +142,8 @@ namespace Backend.Tests
 		{
 			Assert.Equal("Growth Equity Fund", master.GetFundDetails(1).Rows[0]["FundName"]);
 			Assert.Equal(4, master.GetModelFolioFundDetails(1).Rows.Count);
-			Assert.Equal(new object[] { 2 }, Column(master.GetModelBSEFolioFundDetails(1, "Equity", true), "FundID"));
-			Assert.Equal(new object[] { 1 }, Column(master.GetModelBSEFolioFundDetails(1, "Equity", false), "FundID"));
+			Assert.Equal(new object[] { 2 }, StandIn.Column(master.GetModelBSEFolioFundDetails(1, "Equity", true), "FundID"));
+			Assert.Equal(new object[] { 1 }, StandIn.Column(master.GetModelBSEFolioFundDetails(1, "Equity", false), "FundID"));
 			Assert.Equal("How would you react to a 20% fall?", master.GetRiskProfiler(2)["Question"]);
 		}
 
@@ -159,11 +154,11 @@ namespace Backend.Tests
 			Assert.Equal(3, StandIn.Scalar("SELECT RiskProfID FROM VMGold.dbo.UMMemb WHERE MembID = 2"));
 
 			DataSet holdings = master.GetExistLIData(2);
-			Assert.Equal(new object[] { 2 }, Column(holdings.Tables["ExistInvInMF"], "FundID"));
-			Assert.Equal(new object[] { "Money Back" }, Column(holdings.Tables["ExistInvInLifeInsurance"], "ProdName"));
+			Assert.Equal(new object[] { 2 }, StandIn.Column(holdings.Tables["ExistInvInMF"], "FundID"));
+			Assert.Equal(new object[] { "Money Back" }, StandIn.Column(holdings.Tables["ExistInvInLifeInsurance"], "ProdName"));
 			Assert.Empty(holdings.Tables["ExistInvInFixInv"].Rows);
-			Assert.Equal(new object[] { 5.0, 33000.0 }, Column(holdings.Tables["ExistInvInGoal"], "Gold22Ct"));
-			Assert.Equal(new object[] { "Pharma Ltd" }, Column(holdings.Tables["ExistInvInStock"], "InveDesc"));
+			Assert.Equal(new object[] { 5.0, 33000.0 }, StandIn.Column(holdings.Tables["ExistInvInGoal"], "Gold22Ct"));
+			Assert.Equal(new object[] { "Pharma Ltd" }, StandIn.Column(holdings.Tables["ExistInvInStock"], "InveDesc"));
 		}
 	}
 }

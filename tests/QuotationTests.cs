@@ -12,11 +12,6 @@ namespace Backend.Tests
 	{
 		private readonly QuotationMaster master = new QuotationMaster(StandIn.NewDataLib());
 
-		private static object[] Column(DataTable table, string column)
-		{
-			return table.Rows.Cast<DataRow>().Select(r => r[column]).ToArray();
-		}
-
 		/// <summary>A new quotation with two income bands, two pattern rows and one fund per category.</summary>
 		private int SaveNew(string number)
 		{
@@ -62,11 +57,11 @@ namespace Backend.Tests
 			Assert.Equal(new object[] { number, "Asha Rao", 30, 58, 900000, 20m, 1 },
 				new[] { row["QuotNumb"], row["CustName"], row["PresAge"], row["RetiAge"], row["GrosInco"], row["TaxRate"], row["Graphs"] });
 			DataSet detail = master.GetDetailData(id, 0);
-			Assert.Equal(new object[] { 8m, 5m }, Column(detail.Tables["IncomeProjectionData"], "Growth"));
-			Assert.Equal(new object[] { 3, 1 }, Column(detail.Tables["InvestmentpatternData"], "RiskAppeID"));
-			Assert.Equal(new object[] { 1 }, Column(detail.Tables["EquityFundData"], "FundID"));
-			Assert.Equal(new object[] { 4 }, Column(detail.Tables["DebtFundData"], "FundID"));
-			Assert.Equal(new object[] { 7 }, Column(detail.Tables["BalancedFundData"], "FundID"));
+			Assert.Equal(new object[] { 8m, 5m }, StandIn.Column(detail.Tables["IncomeProjectionData"], "Growth"));
+			Assert.Equal(new object[] { 3, 1 }, StandIn.Column(detail.Tables["InvestmentpatternData"], "RiskAppeID"));
+			Assert.Equal(new object[] { 1 }, StandIn.Column(detail.Tables["EquityFundData"], "FundID"));
+			Assert.Equal(new object[] { 4 }, StandIn.Column(detail.Tables["DebtFundData"], "FundID"));
+			Assert.Equal(new object[] { 7 }, StandIn.Column(detail.Tables["BalancedFundData"], "FundID"));
 
 			DataRow band = detail.Tables["IncomeProjectionData"].Rows[0];
 			band["Growth"] = 9.5m;
@@ -79,10 +74,10 @@ namespace Backend.Tests
 
 			Assert.Equal("Asha R. Rao", master.GetMasterRow(id)["CustName"]);
 			DataSet saved = master.GetDetailData(id, 0);
-			Assert.Equal(new object[] { 9.5m, 5m }, Column(saved.Tables["IncomeProjectionData"], "Growth"));
-			Assert.Equal(new object[] { 3 }, Column(saved.Tables["InvestmentpatternData"], "RiskAppeID"));
-			Assert.Equal(new object[] { 2 }, Column(saved.Tables["EquityFundData"], "FundID"));
-			Assert.Equal(new object[] { 4 }, Column(saved.Tables["DebtFundData"], "FundID"));
+			Assert.Equal(new object[] { 9.5m, 5m }, StandIn.Column(saved.Tables["IncomeProjectionData"], "Growth"));
+			Assert.Equal(new object[] { 3 }, StandIn.Column(saved.Tables["InvestmentpatternData"], "RiskAppeID"));
+			Assert.Equal(new object[] { 2 }, StandIn.Column(saved.Tables["EquityFundData"], "FundID"));
+			Assert.Equal(new object[] { 4 }, StandIn.Column(saved.Tables["DebtFundData"], "FundID"));
 
 			// Loaded and saved unchanged, nothing changes (funds are stored again under new RecoIDs).
 			Assert.Equal(id, master.SaveMasterDetail(master.GetMasterRow(id), master.GetDetailData(id, 0)));
@@ -111,9 +106,9 @@ namespace Backend.Tests
 
 			Assert.Equal(2, detail.Tables["IncomeProjectionData"].Rows.Count);
 			DataTable equity = detail.Tables["EquityFundData"];
-			Assert.Equal(new object[] { 1, 2, 3 }, Column(equity, "FundID"));
-			Assert.Equal(new object[] { 1, 0, 0 }, Column(equity, "Select"));
-			Assert.Equal(Column(master.GetDetailData(id, 0).Tables["EquityFundData"], "RecoID")[0], equity.Rows[0]["RecoID"]);
+			Assert.Equal(new object[] { 1, 2, 3 }, StandIn.Column(equity, "FundID"));
+			Assert.Equal(new object[] { 1, 0, 0 }, StandIn.Column(equity, "Select"));
+			Assert.Equal(StandIn.Column(master.GetDetailData(id, 0).Tables["EquityFundData"], "RecoID")[0], equity.Rows[0]["RecoID"]);
 		}
 
 		[Fact]

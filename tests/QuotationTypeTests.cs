@@ -14,11 +14,6 @@ namespace Backend.Tests
 		private readonly FreedomULIPMaster ulip = new FreedomULIPMaster(StandIn.NewDataLib());
 		private readonly MagicPlanDreamzMaster dreamz = new MagicPlanDreamzMaster(StandIn.NewDataLib());
 
-		private static object[] Column(DataTable table, string column)
-		{
-			return table.Rows.Cast<DataRow>().Select(r => r[column]).ToArray();
-		}
-
 		/// <summary>The ULIP screen's blank quotation: every column the save reads.</summary>
 		private static DataRow BlankUlipRow()
 		{
@@ -67,11 +62,11 @@ namespace Backend.Tests
 			Assert.Equal(new object[] { number, "Ravi Iyer", 15, 500000, "Wealth Plus" },
 				new[] { row["QuotNumb"], row["CustName"], row["Term"], row["SumAssu"], row["InsuProd"] });
 			DataSet detail = ulip.GetDetailData(id, 0);
-			Assert.Equal(new object[] { 3 }, Column(detail.Tables["InvestmentpatternData"], "RiskAppeID"));
-			Assert.Equal(new object[] { 3 }, Column(detail.Tables["EquityFundData"], "FundID"));
-			Assert.Equal(new object[] { 1, 2 }, Column(detail.Tables["RiderData"], "RideType"));
-			Assert.Equal(new object[] { 100000, DBNull.Value }, Column(detail.Tables["RiderData"], "Sum"));
-			Assert.Equal(new object[] { 50000, 55000 }, Column(detail.Tables["CashFlowData"], "Amount"));
+			Assert.Equal(new object[] { 3 }, StandIn.Column(detail.Tables["InvestmentpatternData"], "RiskAppeID"));
+			Assert.Equal(new object[] { 3 }, StandIn.Column(detail.Tables["EquityFundData"], "FundID"));
+			Assert.Equal(new object[] { 1, 2 }, StandIn.Column(detail.Tables["RiderData"], "RideType"));
+			Assert.Equal(new object[] { 100000, DBNull.Value }, StandIn.Column(detail.Tables["RiderData"], "Sum"));
+			Assert.Equal(new object[] { 50000, 55000 }, StandIn.Column(detail.Tables["CashFlowData"], "Amount"));
 			Assert.Throws<IndexOutOfRangeException>(() => ulip.GetMasterRow(999999));
 		}
 
@@ -94,9 +89,9 @@ namespace Backend.Tests
 
 			Assert.Equal(20, ulip.GetMasterRow(id)["Term"]);
 			DataSet saved = ulip.GetDetailData(id, 0);
-			Assert.Equal(new object[] { 60000, 70000 }, Column(saved.Tables["CashFlowData"], "Amount"));
-			Assert.Equal(new object[] { 100000, 25000 }, Column(saved.Tables["RiderData"], "Sum"));
-			Assert.Equal(new object[] { 3 }, Column(saved.Tables["EquityFundData"], "FundID"));
+			Assert.Equal(new object[] { 60000, 70000 }, StandIn.Column(saved.Tables["CashFlowData"], "Amount"));
+			Assert.Equal(new object[] { 100000, 25000 }, StandIn.Column(saved.Tables["RiderData"], "Sum"));
+			Assert.Equal(new object[] { 3 }, StandIn.Column(saved.Tables["EquityFundData"], "FundID"));
 			Assert.Single(saved.Tables["InvestmentpatternData"].Rows);
 		}
 
@@ -152,13 +147,13 @@ namespace Backend.Tests
 			parameters.Add("QuotID", id);
 			parameters.Add("IsCalledFrom", 0);
 			DataSet detail = dreamz.GetDetailData(parameters, scenID);
-			Assert.Equal(new object[] { 2 }, Column(detail.Tables["InvestmentpatternData"], "RiskAppeID"));
-			Assert.Equal(new object[] { number }, Column(detail.Tables["CustomerData"], "QuotNumb"));
-			Assert.Equal(new object[] { 700000m, 3500000m }, Column(detail.Tables["ObjectiveData"], "futuValu"));
-			Assert.Equal(new object[] { 8 }, Column(detail.Tables["BalancedFundData"], "FundID"));
+			Assert.Equal(new object[] { 2 }, StandIn.Column(detail.Tables["InvestmentpatternData"], "RiskAppeID"));
+			Assert.Equal(new object[] { number }, StandIn.Column(detail.Tables["CustomerData"], "QuotNumb"));
+			Assert.Equal(new object[] { 700000m, 3500000m }, StandIn.Column(detail.Tables["ObjectiveData"], "futuValu"));
+			Assert.Equal(new object[] { 8 }, StandIn.Column(detail.Tables["BalancedFundData"], "FundID"));
 			Assert.Equal(3, detail.Tables["RiskAppData"].Rows.Count);
-			Assert.Equal(new object[] { 1, 2 }, Column(detail.Tables["PerformanceData"], "ProjYear"));
-			Assert.Equal(new object[] { 1, 2 }, Column(dreamz.GetScenarioDetail(scenID), "ProjYear"));
+			Assert.Equal(new object[] { 1, 2 }, StandIn.Column(detail.Tables["PerformanceData"], "ProjYear"));
+			Assert.Equal(new object[] { 1, 2 }, StandIn.Column(dreamz.GetScenarioDetail(scenID), "ProjYear"));
 			Assert.Equal(DBNull.Value, dreamz.GetMasterRow(999999)["QuotID"]);
 		}
 
@@ -180,8 +175,8 @@ namespace Backend.Tests
 
 			Assert.Equal(36, dreamz.GetMasterRow(id)["Age"]);
 			DataSet saved = dreamz.GetDetailData(id, 1);
-			Assert.Equal(new object[] { 600000m, 100000m }, Column(saved.Tables["ObjectiveData"], "presValu"));
-			Assert.Equal(new object[] { 8 }, Column(saved.Tables["BalancedFundData"], "FundID"));
+			Assert.Equal(new object[] { 600000m, 100000m }, StandIn.Column(saved.Tables["ObjectiveData"], "presValu"));
+			Assert.Equal(new object[] { 8 }, StandIn.Column(saved.Tables["BalancedFundData"], "FundID"));
 			Assert.Single(saved.Tables["InvestmentpatternData"].Rows);
 		}
 

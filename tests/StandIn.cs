@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Bralerio.Shared.DataAccess;
 using SqlServerStandIn;
 using Xunit;
@@ -26,6 +27,11 @@ namespace Backend.Tests
 			{
 				return dataLib.ExecuteScalar(CommandType.Text, sql);
 			}
+		}
+
+		internal static object[] Column(DataTable table, string column)
+		{
+			return table.Rows.Cast<DataRow>().Select(r => r[column]).ToArray();
 		}
 
 		internal static string Unique(string prefix)

@@ -42,8 +42,8 @@ namespace Backend.Tests
 			DataSet plan = goals.GetUltraDetailData(id);
 			DataRow master = plan.Tables["UltratTarangPlan"].Rows[0];
 			Assert.Equal(new object[] { number, 2500000L, 5000.0 }, new[] { master["PlanRefeNumb"], master["SumAssured"], master["1mthSIP"] });
-			Assert.Equal(new object[] { 3000.0, 0.0 }, GoalPlanningTests.Column(plan.Tables["InvePlanning"], "InveEqui"));
-			Assert.Equal(new object[] { "Growth Equity Fund", "Income Debt Fund" }, GoalPlanningTests.Column(plan.Tables["InvePlanningMC"], "FundName"));
+			Assert.Equal(new object[] { 3000.0, 0.0 }, StandIn.Column(plan.Tables["InvePlanning"], "InveEqui"));
+			Assert.Equal(new object[] { "Growth Equity Fund", "Income Debt Fund" }, StandIn.Column(plan.Tables["InvePlanningMC"], "FundName"));
 
 			plan.Tables["InvePlanning"].Rows[1]["InveDebt"] = 2500;
 			master["CustName"] = "Vikram K. Sen";
@@ -51,7 +51,7 @@ namespace Backend.Tests
 
 			DataSet saved = goals.GetUltraDetailData(id);
 			Assert.Equal("Vikram K. Sen", saved.Tables["UltratTarangPlan"].Rows[0]["CustName"]);
-			Assert.Equal(new object[] { 0.0, 2500.0 }, GoalPlanningTests.Column(saved.Tables["InvePlanning"], "InveDebt"));
+			Assert.Equal(new object[] { 0.0, 2500.0 }, StandIn.Column(saved.Tables["InvePlanning"], "InveDebt"));
 			Assert.Equal(goalRows, GoalPlanningRows());
 		}
 
@@ -91,8 +91,8 @@ namespace Backend.Tests
 		{
 			int id = GoalPlanningTests.SaveNew(goals, StandIn.Unique("G"));
 			DataSet holdings = folios.GetDetailData(id, 0);
-			Assert.Equal(new object[] { 1 }, GoalPlanningTests.Column(holdings.Tables["ExistMappInvInMF"], "FoliID"));
-			Assert.Equal(new object[] { "Endowment Plus" }, GoalPlanningTests.Column(holdings.Tables["ExistMappInvInLifeInsurance"], "ProdName"));
+			Assert.Equal(new object[] { 1 }, StandIn.Column(holdings.Tables["ExistMappInvInMF"], "FoliID"));
+			Assert.Equal(new object[] { "Endowment Plus" }, StandIn.Column(holdings.Tables["ExistMappInvInLifeInsurance"], "ProdName"));
 			DataRow plan = goals.GetMasterRow(id);
 			plan["MappDate"] = new DateTime(2026, 8, 1);
 			plan["ReviewDate"] = new DateTime(2027, 8, 1);
@@ -103,14 +103,14 @@ namespace Backend.Tests
 			Assert.Equal(new object[] { new DateTime(2026, 8, 1), new DateTime(2027, 8, 1), true },
 				new[] { mapped["MappDate"], mapped["ReviewDate"], mapped["MappStatus"] });
 			DataSet loaded = folios.GetDetailData(id, 0);
-			Assert.Equal(new object[] { 1 }, GoalPlanningTests.Column(loaded.Tables["ExistMappInvInMF"], "Mapped"));
-			Assert.Equal(new object[] { 1 }, GoalPlanningTests.Column(loaded.Tables["ExistMappInvInLifeInsurance"], "Mapped"));
-			Assert.Equal(new object[] { 0 }, GoalPlanningTests.Column(loaded.Tables["ExistMappInvInFixInv"], "Mapped"));
+			Assert.Equal(new object[] { 1 }, StandIn.Column(loaded.Tables["ExistMappInvInMF"], "Mapped"));
+			Assert.Equal(new object[] { 1 }, StandIn.Column(loaded.Tables["ExistMappInvInLifeInsurance"], "Mapped"));
+			Assert.Equal(new object[] { 0 }, StandIn.Column(loaded.Tables["ExistMappInvInFixInv"], "Mapped"));
 
 			folios.SaveMasterDetail(plan, Mapping(loaded, "ExistMappInvInStock"));
 			DataSet again = folios.GetDetailData(id, 0);
-			Assert.Equal(new object[] { 0 }, GoalPlanningTests.Column(again.Tables["ExistMappInvInMF"], "Mapped"));
-			Assert.Equal(new object[] { 1 }, GoalPlanningTests.Column(again.Tables["ExistMappInvInStock"], "Mapped"));
+			Assert.Equal(new object[] { 0 }, StandIn.Column(again.Tables["ExistMappInvInMF"], "Mapped"));
+			Assert.Equal(new object[] { 1 }, StandIn.Column(again.Tables["ExistMappInvInStock"], "Mapped"));
 		}
 
 		private static string Flat(DataSet data)

@@ -805,6 +805,8 @@ BEGIN
       FROM dbo.UMGoalInveMF m LEFT JOIN dbo.UMFund f ON f.FundID = m.FundID WHERE m.PlanID = $1
       UNION ALL SELECT 'Life', InveDesc, EstiRetuAmou FROM dbo.UMGoalInveLife WHERE PlanID = $1
       UNION ALL SELECT 'Fixed', InveDesc, InveAmou FROM dbo.UMGoalInveFix WHERE PlanID = $1
+      UNION ALL SELECT 'Gold', InveType, coalesce(EstiGold24Ct, 0) + coalesce(EstiGold22Ct, 0) + coalesce(EstiGold18Ct, 0)
+        FROM dbo.UMGoalInveGold WHERE PlanID = $1
       UNION ALL SELECT 'Stock', InveDesc, InveAmou FROM dbo.UMGoalInveStock WHERE PlanID = $1
       UNION ALL SELECT 'Other', InveDesc, InveAmou FROM dbo.UMGoalInveOther WHERE PlanID = $1) e;
   RETURN NEXT c_existing;
@@ -849,9 +851,11 @@ RETURNS TABLE ("QustnID" integer, "Question" text, "Option1" text, "Option2" tex
   SELECT QustnID, Question, Option1, Option2, Option3 FROM dbo.UMRiskProfQues WHERE QustnID = $1;
 $$;
 
+-- Reports the rows it changed, which the caller reads as the count of ExecuteNonQuery.
 CREATE FUNCTION dbo.spUpdateUserRiskProfiler(membid integer, riskid integer)
-RETURNS void LANGUAGE sql AS $$
-  UPDATE dbo.UMMemb SET RiskProfID = $2 WHERE MembID = $1;
+RETURNS TABLE (rowcount integer) LANGUAGE sql AS $$
+  WITH changed AS (UPDATE dbo.UMMemb SET RiskProfID = $2 WHERE MembID = $1 RETURNING 1)
+  SELECT count(*)::integer FROM changed;
 $$;
 
 -- Ultra Tarang plans; their planning rows stand in UMGoalInvePlan with IsUltra --------------------
@@ -971,7 +975,8 @@ BEGIN
       CASE WHEN s.MappID IS NULL THEN 0 ELSE 1 END AS "Mapped"
     FROM dbo.UMGoalInveMF g JOIN dbo.UMGoalPlanMast p ON p.PlanID = g.PlanID
     JOIN dbo.UMMembMF m ON m.MembID = p.MembID AND m.FundID = g.FundID LEFT JOIN dbo.UMFund f ON f.FundID = g.FundID
-    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'MF' AND s.FoliID = m.FoliID
+    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'MF'
+      AND s.InvestTypeID = g.ExisInveID AND s.FoliID = m.FoliID
     WHERE g.PlanID = $1 ORDER BY g.ExisInveID, m.FoliID;
   RETURN NEXT c_mf;
   OPEN c_life FOR SELECT g.ExisInveID AS "Investtypeid", 'Life' AS "Investtype", m.PoliKey AS "FoliID",
@@ -979,7 +984,8 @@ BEGIN
       CASE WHEN s.MappID IS NULL THEN 0 ELSE 1 END AS "Mapped"
     FROM dbo.UMGoalInveLife g JOIN dbo.UMGoalPlanMast p ON p.PlanID = g.PlanID
     JOIN dbo.UMMembLife m ON m.MembID = p.MembID AND m.ProdID = g.ProdID
-    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Life' AND s.FoliID = m.PoliKey
+    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Life'
+      AND s.InvestTypeID = g.ExisInveID AND s.FoliID = m.PoliKey
     WHERE g.PlanID = $1 ORDER BY g.ExisInveID, m.PoliKey;
   RETURN NEXT c_life;
   OPEN c_fix FOR SELECT g.ExisInveID AS "Investtypeid", 'Fixed' AS "Investtype", m.FixID AS "FoliID",
@@ -987,7 +993,8 @@ BEGIN
       CASE WHEN s.MappID IS NULL THEN 0 ELSE 1 END AS "Mapped"
     FROM dbo.UMGoalInveFix g JOIN dbo.UMGoalPlanMast p ON p.PlanID = g.PlanID
     JOIN dbo.UMMembFix m ON m.MembID = p.MembID
-    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Fixed' AND s.FoliID = m.FixID
+    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Fixed'
+      AND s.InvestTypeID = g.ExisInveID AND s.FoliID = m.FixID
     WHERE g.PlanID = $1 ORDER BY g.ExisInveID, m.FixID;
   RETURN NEXT c_fix;
   OPEN c_stock FOR SELECT g.ExisInveID AS "Investtypeid", 'Stock' AS "Investtype", m.TranID AS "FoliID",
@@ -995,7 +1002,8 @@ BEGIN
       CASE WHEN s.MappID IS NULL THEN 0 ELSE 1 END AS "Mapped"
     FROM dbo.UMGoalInveStock g JOIN dbo.UMGoalPlanMast p ON p.PlanID = g.PlanID
     JOIN dbo.UMMembStock m ON m.MembID = p.MembID
-    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Stock' AND s.FoliID = m.TranID
+    LEFT JOIN dbo.UMGoalSchemMapp s ON s.PlanID = g.PlanID AND s.InvestType = 'Stock'
+      AND s.InvestTypeID = g.ExisInveID AND s.FoliID = m.TranID
     WHERE g.PlanID = $1 ORDER BY g.ExisInveID, m.TranID;
   RETURN NEXT c_stock;
 END $$;

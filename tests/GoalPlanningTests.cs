@@ -104,7 +104,8 @@ namespace Backend.Tests
 			DataSet view = master.GetDetailDataCS(id, 0);
 
 			Assert.Equal(new object[] { "Higher studies" }, StandIn.Column(view.Tables["GoalList"], "Purpose"));
-			Assert.Equal(new object[] { "MF", "Life", "Fixed", "Stock", "Other" }, StandIn.Column(view.Tables["ExistingInvestments"], "InveType"));
+			Assert.Equal(new object[] { "MF", "Life", "Fixed", "Gold", "Stock", "Other" }, StandIn.Column(view.Tables["ExistingInvestments"], "InveType"));
+			Assert.Equal(204000.0, view.Tables["ExistingInvestments"].Rows[3]["Amount"]);
 			Assert.Equal(new object[] { "Bluechip Equity Fund" }, StandIn.Column(view.Tables["RecommendedInvestments"], "FundName"));
 			Assert.Equal(new object[] { "Bank deposit", "Endowment Plus" }, StandIn.Column(view.Tables["ExistingInvestmentsMaturity"], "InveDesc"));
 			Assert.Equal(new object[] { "Step up SIP" }, StandIn.Column(view.Tables["RecommendedSchemes"], "Desc"));
@@ -150,7 +151,8 @@ namespace Backend.Tests
 		[Fact]
 		public void MemberRiskProfileAndExistingHoldings()
 		{
-			master.SaveUserRiskProfileDetail(2, 3);
+			Assert.Equal(1, master.SaveUserRiskProfileDetail(2, 3));
+			Assert.Equal(0, master.SaveUserRiskProfileDetail(99, 1));
 			Assert.Equal(3, StandIn.Scalar("SELECT RiskProfID FROM VMGold.dbo.UMMemb WHERE MembID = 2"));
 
 			DataSet holdings = master.GetExistLIData(2);

@@ -70,15 +70,14 @@ namespace Backend.Tests
 			Assert.Empty(gone.Tables["InvePlanning"].Rows);
 		}
 
-		private static DataSet Mapping(DataSet holdings, params string[] tables)
+		private static DataSet Mapping(params DataRow[] holdings)
 		{
 			DataTable mapping = new DataTable("FolioFundDetails");
 			mapping.Columns.Add("FoliID");
 			mapping.Columns.Add("Investtypeid");
 			mapping.Columns.Add("Investtype");
-			foreach (string table in tables)
+			foreach (DataRow holding in holdings)
 			{
-				DataRow holding = holdings.Tables[table].Rows[0];
 				mapping.Rows.Add(holding["FoliID"], holding["Investtypeid"], holding["Investtype"]);
 			}
 			DataSet detail = new DataSet();
@@ -90,14 +89,19 @@ namespace Backend.Tests
 		public void FolioMappingSetsThePlanDatesAndLoadsBack()
 		{
 			int id = GoalPlanningTests.SaveNew(goals, StandIn.Unique("G"));
+			DataSet goal = goals.GetDetailData(id, 0);
+			GoalPlanningTests.Add(goal.Tables["ExistInvInFixInv"], "InveType", "Fixed", "InveDesc", "Second deposit", "InveAmou", 50000, "ExistMapInveID", 1);
+			goals.SaveMasterDetail(goals.GetMasterRow(id), goal);
 			DataSet holdings = folios.GetDetailData(id, 0);
 			Assert.Equal(new object[] { 1 }, StandIn.Column(holdings.Tables["ExistMappInvInMF"], "FoliID"));
 			Assert.Equal(new object[] { "Endowment Plus" }, StandIn.Column(holdings.Tables["ExistMappInvInLifeInsurance"], "ProdName"));
+			Assert.Equal(2, holdings.Tables["ExistMappInvInFixInv"].Rows.Count);
 			DataRow plan = goals.GetMasterRow(id);
 			plan["MappDate"] = new DateTime(2026, 8, 1);
 			plan["ReviewDate"] = new DateTime(2027, 8, 1);
 
-			Assert.Equal(id, folios.SaveMasterDetail(plan, Mapping(holdings, "ExistMappInvInMF", "ExistMappInvInLifeInsurance")));
+			Assert.Equal(id, folios.SaveMasterDetail(plan, Mapping(holdings.Tables["ExistMappInvInMF"].Rows[0],
+				holdings.Tables["ExistMappInvInLifeInsurance"].Rows[0], holdings.Tables["ExistMappInvInFixInv"].Rows[0])));
 
 			DataRow mapped = goals.GetMasterRow(id);
 			Assert.Equal(new object[] { new DateTime(2026, 8, 1), new DateTime(2027, 8, 1), true },
@@ -105,9 +109,14 @@ namespace Backend.Tests
 			DataSet loaded = folios.GetDetailData(id, 0);
 			Assert.Equal(new object[] { 1 }, StandIn.Column(loaded.Tables["ExistMappInvInMF"], "Mapped"));
 			Assert.Equal(new object[] { 1 }, StandIn.Column(loaded.Tables["ExistMappInvInLifeInsurance"], "Mapped"));
-			Assert.Equal(new object[] { 0 }, StandIn.Column(loaded.Tables["ExistMappInvInFixInv"], "Mapped"));
+			Assert.Equal(new object[] { 1, 0 }, StandIn.Column(loaded.Tables["ExistMappInvInFixInv"], "Mapped"));
 
-			folios.SaveMasterDetail(plan, Mapping(loaded, "ExistMappInvInStock"));
+			string mappingRows = "SELECT string_agg(FoliID || '|' || InvestTypeID || '|' || InvestType, ',' ORDER BY MappID) FROM VMGold.dbo.UMGoalSchemMapp WHERE PlanID = " + id;
+			object saved = StandIn.Scalar(mappingRows);
+			folios.SaveMasterDetail(plan, Mapping(loaded.Tables.Cast<DataTable>().SelectMany(t => t.Select("Mapped = 1")).ToArray()));
+			Assert.Equal(saved, StandIn.Scalar(mappingRows));
+
+			folios.SaveMasterDetail(plan, Mapping(loaded.Tables["ExistMappInvInStock"].Rows[0]));
 			DataSet again = folios.GetDetailData(id, 0);
 			Assert.Equal(new object[] { 0 }, StandIn.Column(again.Tables["ExistMappInvInMF"], "Mapped"));
 			Assert.Equal(new object[] { 1 }, StandIn.Column(again.Tables["ExistMappInvInStock"], "Mapped"));

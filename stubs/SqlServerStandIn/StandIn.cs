@@ -136,10 +136,15 @@ namespace SqlServerStandIn
 		public override void Prepare() { }
 		protected override DbParameter CreateDbParameter() { return new SqlParameter(); }
 
+		/// <summary>The rows changed, where the procedure reports them in a column rowcount.</summary>
 		public override int ExecuteNonQuery()
 		{
 			int affected;
-			Run(out affected);
+			List<DataTable> tables = Run(out affected);
+			if (tables.Count == 1 && tables[0].Rows.Count == 1 && tables[0].Columns.Contains("rowcount"))
+			{
+				return Convert.ToInt32(tables[0].Rows[0]["rowcount"]);
+			}
 			return affected;
 		}
 
@@ -279,12 +284,15 @@ namespace SqlServerStandIn
 			}
 			if (value == null || value == DBNull.Value)
 			{
-				value = DBNull.Value;
+				// Untyped, as SQL Server takes a null for a parameter of any type.
+				return new NpgsqlParameter(name, DBNull.Value);
 			}
-			else
+			value = Convert.ChangeType(value, clrType);
+			if (value is DateTime) value = DateTime.SpecifyKind((DateTime)value, DateTimeKind.Unspecified);
+			// As SqlClient does, a string longer than the parameter's size is cut to it.
+			if (value is string && parameter.Size > 0 && ((string)value).Length > parameter.Size)
 			{
-				value = Convert.ChangeType(value, clrType);
-				if (value is DateTime) value = DateTime.SpecifyKind((DateTime)value, DateTimeKind.Unspecified);
+				value = ((string)value).Substring(0, parameter.Size);
 			}
 			return new NpgsqlParameter(name, type) { Value = value };
 		}

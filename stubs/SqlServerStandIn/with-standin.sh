@@ -10,7 +10,7 @@ dir=$(mktemp -d /tmp/vmgold-standin.XXXXXX)
 chmod 755 "$dir"
 as_pg() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi; }
 [ "$(id -u)" = 0 ] && chown postgres "$dir"
-as_pg "$bin/initdb" -D "$dir/data" -A trust -U postgres --no-sync >"$dir/initdb.log" 2>&1
+as_pg "$bin/initdb" -D "$dir/data" -A trust -U postgres --locale=C -E UTF8 --no-sync >"$dir/initdb.log" 2>&1
 as_pg "$bin/pg_ctl" -D "$dir/data" -l "$dir/server.log" -w \
   -o "-k $dir -c listen_addresses='' -c fsync=off" start >/dev/null
 stop() { as_pg "$bin/pg_ctl" -D "$dir/data" -m fast stop >/dev/null 2>&1 || true; rm -rf "$dir"; }

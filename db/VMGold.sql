@@ -1053,11 +1053,11 @@ RETURNS TABLE ("CWPID" integer, "CWPProposalNo" text, "CWPDATE" timestamp, "Cust
     InvestYears, GrowthRate, InvestMode, InvestRequiAmt, ModiBy, IsAutoReedeme FROM dbo.UMCWPMast WHERE CWPID = $1;
 $$;
 
--- RowStatus 2 (Edit): the save deletes every rule and writes back the New and Edit rows.
+-- RowStatus 4 (Existing): the save deletes every rule and writes back the rows not marked deleted.
 CREATE FUNCTION dbo.spCWPDetaGet(cwpid integer)
 RETURNS TABLE ("CWPWithDrawalRuleID" integer, "CWPID" integer, "PoliKey" integer, "Withdrawal Date" text,
   "Quotation No" text, "RowStatus" integer) LANGUAGE sql AS $$
-  SELECT CWPWithDrawalRuleID, CWPID, PoliKey, WithdrawalDate, QuotNo, 2 FROM dbo.UMCWPDeta WHERE CWPID = $1
+  SELECT CWPWithDrawalRuleID, CWPID, PoliKey, WithdrawalDate, QuotNo, 4 FROM dbo.UMCWPDeta WHERE CWPID = $1
   ORDER BY CWPWithDrawalRuleID;
 $$;
 
@@ -1146,11 +1146,11 @@ RETURNS TABLE ("LeadQueryID" integer, "QueryRefNo" text, "QueryDate" timestamp, 
   SELECT LeadQueryID, QueryRefNo, QueryDate, QueryNotes, ModiBy FROM dbo.UMLeadQueryMast WHERE LeadQueryID = $1;
 $$;
 
--- RowStatus 1 (new): the save clears the query's criteria and writes the rows back.
+-- RowStatus 4 (Existing): the save clears the query's criteria and writes back the rows not marked deleted.
 CREATE FUNCTION dbo.spLeadQueryDetaGet(leadqueryid integer)
 RETURNS TABLE ("LeadQueryDetaID" integer, "SectionID" integer, "CriteriaID" integer, "IsFamiLeve" boolean,
   "CritVal1" text, "CritVal2" text, "RowStatus" integer) LANGUAGE sql AS $$
-  SELECT LeadQueryDetaID, SectionID, CriteriaID, IsFamiLeve, CritVal1, CritVal2, 1 FROM dbo.UMLeadQueryDeta
+  SELECT LeadQueryDetaID, SectionID, CriteriaID, IsFamiLeve, CritVal1, CritVal2, 4 FROM dbo.UMLeadQueryDeta
   WHERE LeadQueryID = $1 ORDER BY LeadQueryDetaID;
 $$;
 

@@ -457,8 +457,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // not written again.
                 foreach (DataRow dr in rows)
                 {
-                    if (Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.NEW)
-                            || Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.MODIFIED))
+                    if (Convert.ToByte(dr["RowStatus"]) != Convert.ToByte(RowStatus.DELETED))
                     {
                         parameters[0].Value = leadQueryID;
                         parameters[1].Value = dr["SectionID"];

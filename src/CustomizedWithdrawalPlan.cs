@@ -394,8 +394,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 
         /// <summary>
-        /// Replaces the stored rules of a plan with the New and Edit rows of the table, inside the
-        /// caller's transaction.
+        /// Replaces the stored rules of a plan with the rows of the table not marked deleted,
+        /// inside the caller's transaction.
         /// </summary>
         private void SaveWithdrawalRules(int cwpID, DataTable cwpWithRulesData, IDbTransaction trans)
         {
@@ -404,7 +404,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             IDbDataParameter[] arrARules = null;
             try
             {
-                // All stored rules are deleted first, so only the rows written below remain.
+                // All stored rules are deleted first, so every row not marked deleted is written
+                // again below.
                 dataLibrary.ExecuteNonQuery(trans, System.Data.CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "."
                                     + DBSettings.DBObjectOwner + ".[spCWPDetaDelete] " + cwpID);
 
@@ -420,10 +421,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // pass.
                 foreach (DataRow dr in arrCWPRules)
                 {
-                    // Only New and Edit rows are written; since every stored rule was just
-                    // deleted, an unchanged row is not written back and ends up removed.
-                    if (Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.New) ||
-                        Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.Edit))
+                    // Every stored rule was just deleted, so unchanged rows are written back
+                    // too; only rows marked deleted are left out.
+                    if (Convert.ToByte(dr["RowStatus"]) != Convert.ToByte(RowStatus.Deleted))
                     {
                         arrARules[0].Value = dr["PoliKey"];
                         arrARules[1].Value = dr["Withdrawal Date"];

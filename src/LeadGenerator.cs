@@ -411,8 +411,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 // not written again.
                 foreach (DataRow dr in drs)
                 {
-                    if (Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.NewRow) ||
-                        Convert.ToByte(dr["RowStatus"]) == Convert.ToByte(RowStatus.OldRow))
+                    if (Convert.ToByte(dr["RowStatus"]) != Convert.ToByte(RowStatus.DeletedRow))
                     {
                         param[0].Value = leadQueryID;
                         param[1].Value = dr["SectionID"];

@@ -28,7 +28,7 @@ namespace Backend.Tests
 			LeadGenerator lead = new LeadGenerator(StandIn.NewDataLib());
 			return new Queries { GetMasterRow = lead.GetMasterRow, GetDetailData = lead.GetDetailData, SaveMasterDetail = lead.SaveMasterDetail,
 				DeleteMasterDetail = lead.DeleteMasterDetail, IsDupQuotation = lead.IsDupQuotation,
-				Changed = (byte)RowStatus.OldRow, Deleted = (byte)RowStatus.DeletedRow };
+				Changed = (byte)RowStatus.OldRowModified, Deleted = (byte)RowStatus.DeletedRow };
 		}
 
 		private static Queries Panel()

@@ -54,6 +54,7 @@ namespace Backend.Tests
 			DataSet rules = master.GetDetailData(id, 0);
 			DataTable table = rules.Tables["WithDrawalRulesData"];
 			table.Rows[1]["Withdrawal Date"] = "2029-01-01";
+			table.Rows[1]["RowStatus"] = (byte)RowStatus.Edit;
 			table.Rows.Add(null, null, 3, "2030-01-01", "Q3", (byte)RowStatus.New);
 			plan["CustName"] = "Asha R. Rao";
 

@@ -479,9 +479,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// <summary>
         /// Replaces the recommended funds of one category wholesale. It first deletes every stored
         /// recommendation the database reports as selected for this quotation, then inserts one row
-        /// per fund in the supplied table. Every row in the input is inserted whether or not it is
-        /// marked "Select". Reads and writes run on the caller's transaction so they see
-        /// uncommitted master changes.
+        /// per fund in the supplied table that is marked "Select". Reads and writes run on the
+        /// caller's transaction so they see uncommitted master changes.
         /// </summary>
         private void SaveRecommendedFunds(int quotationID, DataTable recommendedFundData, FundCategory fundCategory, IDbTransaction trans)
         {
@@ -513,7 +512,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 dbParams = new IDbDataParameter[2];
 
-                foreach (DataRow dr in recommendedFundData.Rows)
+                foreach (DataRow dr in recommendedFundData.Select("Select = 1"))
                 {
                     // New parameter objects are created on each pass, so values from an earlier
                     // execution never carry over.

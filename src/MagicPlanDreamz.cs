@@ -541,8 +541,8 @@ namespace
                                           IDbTransaction trans)
         {
             // Replaces all stored funds of one category. The existing rows are read inside the
-            // transaction and deleted first, then every row of the incoming table is inserted
-            // whatever its RowStatus, so the table must hold the complete final list.
+            // transaction and deleted first, then every row of the incoming table ticked with
+            // Select = 1 is inserted, whatever its RowStatus.
             DataRow[] existingRecords = null;
             string sqlQuery = "";
             IDbDataParameter[] sqlParam = null;
@@ -579,7 +579,7 @@ namespace
 
                 sqlParam = new IDbDataParameter[2];
 
-                foreach (DataRow row in recommendedFundData.Rows)
+                foreach (DataRow row in recommendedFundData.Select("Select = 1"))
                 {
                     // Fresh parameter objects are created for each row, holding the quotation ID
                     // and FundID.

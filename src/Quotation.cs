@@ -647,7 +647,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		#region SaveRecommendedFunds
 		/// <summary>
 		/// Full replace for one category: the stored selected rows are read inside the transaction
-		/// and deleted, then every row in the passed table is inserted again.
+		/// and deleted, then every ticked row in the passed table is inserted again.
 		/// </summary>
 		private void SaveRecommendedFunds(int quotationID, DataTable recommendedFundData,
 			FundCategory fundCategory, System.Data.IDbTransaction trans)
@@ -683,9 +683,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				parameters = new System.Data.IDbDataParameter[2];
 
 				
-				// Every row is inserted whatever its Select flag, so the passed table must hold
-				// only the funds to keep; an empty table leaves the category with no funds.
-				foreach (DataRow dataRow in recommendedFundData.Rows)
+				// Only the ticked rows (Select = 1) are inserted; an empty table or one with no
+				// ticked row leaves the category with no funds.
+				foreach (DataRow dataRow in recommendedFundData.Select("Select = 1"))
 				{
 					
 					// New parameter objects on each pass, so no parameter already bound to an

@@ -31,9 +31,9 @@ namespace Backend.Tests
 			detail.Tables["IncomeProjectionData"].Rows.Add(null, null, 41, 58, 5m, (byte)RowStatus.New);
 			detail.Tables["InvestmentpatternData"].Rows.Add(null, null, 30, 45, 3, (byte)RowStatus.New);
 			detail.Tables["InvestmentpatternData"].Rows.Add(null, null, 46, 58, 1, (byte)RowStatus.New);
-			detail.Tables["EquityFundData"].Rows.Add(1);
-			detail.Tables["DebtFundData"].Rows.Add(4);
-			detail.Tables["BalancedFundData"].Rows.Add(7);
+			detail.Tables["EquityFundData"].Rows.Add(1, null, null, null, 1);
+			detail.Tables["DebtFundData"].Rows.Add(4, null, null, null, 1);
+			detail.Tables["BalancedFundData"].Rows.Add(7, null, null, null, 1);
 			return master.SaveMasterDetail(row, detail);
 		}
 
@@ -68,7 +68,7 @@ namespace Backend.Tests
 			band["RowStatus"] = (byte)RowStatus.Modified;
 			detail.Tables["InvestmentpatternData"].Rows[1]["RowStatus"] = (byte)RowStatus.Deleted;
 			detail.Tables["EquityFundData"].Rows.Clear();
-			detail.Tables["EquityFundData"].Rows.Add(2);
+			detail.Tables["EquityFundData"].Rows.Add(2, null, null, null, 1);
 			row["CustName"] = "Asha R. Rao";
 			Assert.Equal(id, master.SaveMasterDetail(row, detail));
 
@@ -94,21 +94,31 @@ namespace Backend.Tests
 			}
 		}
 
+		/// <summary>What a screen that lists every fund of each category, ticking the quotation's own, loads with.</summary>
+		internal static DBParameters EveryFund(int id)
+		{
+			DBParameters parameters = new DBParameters();
+			parameters.Add("QuotID", id);
+			parameters.Add("IsCalledFrom", 1);
+			return parameters;
+		}
+
 		[Fact]
 		public void LoadsWithParametersFromAScreenListingEveryFundOfTheCategory()
 		{
 			int id = SaveNew(StandIn.Unique("Q"));
-			DBParameters parameters = new DBParameters();
-			parameters.Add("QuotID", id);
-			parameters.Add("IsCalledFrom", 1);
 
-			DataSet detail = master.GetDetailData(parameters, 0);
+			DataSet detail = master.GetDetailData(EveryFund(id), 0);
 
 			Assert.Equal(2, detail.Tables["IncomeProjectionData"].Rows.Count);
 			DataTable equity = detail.Tables["EquityFundData"];
 			Assert.Equal(new object[] { 1, 2, 3 }, StandIn.Column(equity, "FundID"));
 			Assert.Equal(new object[] { 1, 0, 0 }, StandIn.Column(equity, "Select"));
 			Assert.Equal(StandIn.Column(master.GetDetailData(id, 0).Tables["EquityFundData"], "RecoID")[0], equity.Rows[0]["RecoID"]);
+
+			// Saved back as loaded, only the ticked fund stays recommended.
+			Assert.Equal(id, master.SaveMasterDetail(master.GetMasterRow(id), detail));
+			Assert.Equal(new object[] { 1 }, StandIn.Column(master.GetDetailData(id, 0).Tables["EquityFundData"], "FundID"));
 		}
 
 		[Fact]

@@ -47,7 +47,7 @@ namespace Backend.Tests
 			riders.Rows.RemoveAt(2);
 			detail.Tables["CashFlowData"].Rows.Add(null, null, 1, 50000, (byte)RowStatus.New);
 			detail.Tables["CashFlowData"].Rows.Add(null, null, 2, 55000, (byte)RowStatus.New);
-			detail.Tables["EquityFundData"].Rows.Add(3);
+			detail.Tables["EquityFundData"].Rows.Add(3, null, null, null, 1);
 			return ulip.SaveMasterDetail(row, detail);
 		}
 
@@ -85,7 +85,7 @@ namespace Backend.Tests
 			row["Term"] = 20;
 
 			Assert.Equal(id, ulip.SaveMasterDetail(row, detail));
-			Assert.Equal(id, ulip.SaveMasterDetail(ulip.GetMasterRow(id), ulip.GetDetailData(id, 0)));
+			Assert.Equal(id, ulip.SaveMasterDetail(ulip.GetMasterRow(id), ulip.GetDetailData(QuotationTests.EveryFund(id), 0)));
 
 			Assert.Equal(20, ulip.GetMasterRow(id)["Term"]);
 			DataSet saved = ulip.GetDetailData(id, 0);
@@ -128,7 +128,7 @@ namespace Backend.Tests
 			DataTable objectives = detail.Tables["ObjectiveData"];
 			objectives.Rows.Add(null, null, 1, 1, 2030, 2034, 500000m, 6m, 700000m, 90000m, "Anu", 8, "F", (byte)RowStatus.NewRow);
 			objectives.Rows.Add(null, null, 2, 2, 2040, 2040, 2000000m, 6m, 3500000m, 60000m, null, null, null, (byte)RowStatus.NewRow);
-			detail.Tables["BalancedFundData"].Rows.Add(8);
+			detail.Tables["BalancedFundData"].Rows.Add(8, null, null, null, 1);
 			return dreamz.SaveMasterDetail(row, detail);
 		}
 
@@ -171,7 +171,7 @@ namespace Backend.Tests
 			row["Age"] = 36;
 
 			Assert.Equal(id, dreamz.SaveMasterDetail(row, detail));
-			Assert.Equal(id, dreamz.SaveMasterDetail(dreamz.GetMasterRow(id), dreamz.GetDetailData(id, 1)));
+			Assert.Equal(id, dreamz.SaveMasterDetail(dreamz.GetMasterRow(id), dreamz.GetDetailData(QuotationTests.EveryFund(id), 1)));
 
 			Assert.Equal(36, dreamz.GetMasterRow(id)["Age"]);
 			DataSet saved = dreamz.GetDetailData(id, 1);

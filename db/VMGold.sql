@@ -64,10 +64,10 @@ RETURNS TABLE ("ScenDetaID" integer, "ScenID" integer, "ProjYear" integer, "Equi
   WHERE ScenID = $1 ORDER BY ProjYear;
 $$;
 
--- orderby is a bracketed column name, [ScenDesc], as the caller builds it.
+-- orderby is a bracketed column name, [ScenDesc], as the caller builds it, or empty for the default order.
 CREATE FUNCTION dbo.spScenarioGetKeyRows(orderby text)
 RETURNS TABLE ("ScenID" integer, "ScenDesc" text) LANGUAGE plpgsql AS $$
-DECLARE col text := replace(substr(orderby, 2, length(orderby) - 2), ']]', ']');
+DECLARE col text := replace(substr(orderby, 2, greatest(length(orderby) - 2, 0)), ']]', ']');
 BEGIN
   RETURN QUERY EXECUTE format('SELECT * FROM (SELECT ScenID AS "ScenID", ScenDesc AS "ScenDesc" FROM dbo.UMScenMast) k ORDER BY %I',
     CASE WHEN coalesce(col, '') = '' THEN 'ScenID' ELSE col END);

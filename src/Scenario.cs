@@ -343,10 +343,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 			try
 			{
-				// The + binds before !=, so the test compares "'" plus the trimmed column to "",
-				// which is never equal; a non-null column is therefore always bracketed, with ]
-				// doubled, e.g. Name]x becomes [Name]]x].
-				orderBy = "'" + orderByColumn.Trim() != "" ? "[" + orderByColumn.Replace("]", "]]") + "]" : "'";
+				// A column is bracketed, with ] doubled, e.g. Name]x becomes [Name]]x]; an empty or
+				// blank column sends an empty name, so the default order is used.
+				orderBy = orderByColumn.Trim() != "" ? "[" + orderByColumn.Replace("]", "]]") + "]" : "";
 				// Quotes are doubled because the bracketed name is then passed inside a quoted
 				// string literal.
 				orderBy = orderBy.Replace("'", "''");

@@ -79,6 +79,7 @@ namespace Backend.Tests
 			Assert.Equal(names.OrderBy(n => n, System.StringComparer.Ordinal), names);
 			int[] ids = master.GetMasterKeyData("ScenID").Rows.Cast<DataRow>().Select(r => (int)r["ScenID"]).ToArray();
 			Assert.Equal(ids.OrderBy(n => n), ids);
+			Assert.Equal(ids, master.GetMasterKeyData(" ").Rows.Cast<DataRow>().Select(r => (int)r["ScenID"]));
 		}
 
 		[Fact]

@@ -1402,11 +1402,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 					paramSIS[6].Value						= drSIS["Remark"];
 
-                    // If the column is DBNull, the parameter keeps the value from the previous
-                    // row, because the parameter objects are reused across iterations. On the
-                    // first row it stays unset.
+                    // The parameter objects are reused across iterations, so a DBNull column is
+                    // sent as NULL rather than keeping the value from the previous row.
                     if (!drSIS["isUltrataranplan"].Equals(System.DBNull.Value))
                         paramSIS[7].Value = drSIS["isUltrataranplan"];
+                    else
+                        paramSIS[7].Value = System.DBNull.Value;
 
 
 					dataLibrary.ExecuteNonQuery(

@@ -105,12 +105,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                // The data library is disposed and cleared after this check, so this instance
-                // cannot run a later call that needs it.
+                // The data library's connection is closed after this check; the field is kept, so
+                // a later call on this instance opens it again.
                 if (dataLibrary != null)
                 {
                     dataLibrary.Dispose();
-                    dataLibrary = null;
                 }
             }
         }

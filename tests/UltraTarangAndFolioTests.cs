@@ -46,13 +46,15 @@ namespace Backend.Tests
 			Assert.Equal(new object[] { "Growth Equity Fund", "Income Debt Fund" }, StandIn.Column(plan.Tables["InvePlanningMC"], "FundName"));
 
 			plan.Tables["InvePlanning"].Rows[1]["InveDebt"] = 2500;
+			// A row left without the flag after an Ultra Tarang row is stored as a goal-planning row.
+			GoalPlanningTests.Add(plan.Tables["InvePlanning"], "FundID", 2, "InveEqui", 1000, "InveDebt", 0, "Type", "LS");
 			master["CustName"] = "Vikram K. Sen";
 			Assert.Equal(id, goals.SaveUltraTarangPlanMast(master, plan));
 
 			DataSet saved = goals.GetUltraDetailData(id);
 			Assert.Equal("Vikram K. Sen", saved.Tables["UltratTarangPlan"].Rows[0]["CustName"]);
 			Assert.Equal(new object[] { 0.0, 2500.0 }, StandIn.Column(saved.Tables["InvePlanning"], "InveDebt"));
-			Assert.Equal(goalRows, GoalPlanningRows());
+			Assert.Equal(goalRows + 1, GoalPlanningRows());
 		}
 
 		[Fact]
@@ -61,9 +63,10 @@ namespace Backend.Tests
 			string number = StandIn.Unique("T");
 			int id = SaveNewUltra(goals.SaveUltraTarangPlanMast, goals.GetUltraDetailData(null), number);
 
-			Assert.True(new UltraTarangPlanning(StandIn.NewDataLib()).IsDupQuotation(number, 0));
-			Assert.False(new UltraTarangPlanning(StandIn.NewDataLib()).IsDupQuotation(number, id));
-			Assert.True(new UltraTarangPlanning(StandIn.NewDataLib()).DeleteMasterDetail(id));
+			UltraTarangPlanning planning = new UltraTarangPlanning(StandIn.NewDataLib());
+			Assert.True(planning.IsDupQuotation(number, 0));
+			Assert.False(planning.IsDupQuotation(number, id));
+			Assert.True(planning.DeleteMasterDetail(id));
 
 			DataSet gone = goals.GetUltraDetailData(id);
 			Assert.Empty(gone.Tables["UltratTarangPlan"].Rows);

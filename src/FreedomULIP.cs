@@ -798,6 +798,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
+            finally
+            {
+                if (dbTrans != null)
+                {
+                    dbTrans.Dispose();
+                }
+            }
 
 
             return retVal;

@@ -1869,8 +1869,8 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				conn					= dataLibrary.GetConnection();
 				trans					= conn.BeginTransaction();
 
-				// Delete runs in its own transaction. Nothing here rolls back or disposes on
-				// failure, unlike the save methods.
+				// Delete runs in its own transaction; the finally disposes it, which rolls it back
+				// when the commit was not reached.
 				dataLibrary.ExecuteNonQuery(
 					trans,
 					CommandType.Text, 
@@ -1893,6 +1893,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			catch
 			{
 				throw;
+			}
+			finally
+			{
+				if(trans != null)
+				{
+					trans.Dispose();
+				}
 			}
 
 			return isDeleted;

@@ -751,6 +751,13 @@ namespace
             {
                 throw;
             }
+            finally
+            {
+                if (trans != null)
+                {
+                    trans.Dispose();
+                }
+            }
 
             return success;
         }

@@ -64,6 +64,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
+            finally
+            {
+                if (dbTran != null)
+                {
+                    dbTran.Dispose();
+                }
+            }
             return flag;
         }
 

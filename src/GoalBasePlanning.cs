@@ -1402,12 +1402,9 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 					paramSIS[6].Value						= drSIS["Remark"];
 
-                    // The parameter objects are reused across iterations, so a DBNull column is
-                    // sent as NULL rather than keeping the value from the previous row.
-                    if (!drSIS["isUltrataranplan"].Equals(System.DBNull.Value))
-                        paramSIS[7].Value = drSIS["isUltrataranplan"];
-                    else
-                        paramSIS[7].Value = System.DBNull.Value;
+                    // Set on every row, DBNull included, so a row never keeps the previous row's
+                    // flag from the reused parameter.
+                    paramSIS[7].Value = drSIS["isUltrataranplan"];
 
 
 					dataLibrary.ExecuteNonQuery(

@@ -38,7 +38,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         internal bool IsDupQuotation(string quotNumb, int quotID, int type)
         {
             string sql = "";
-            int cnt = 0;
             bool status = false;
 
             try

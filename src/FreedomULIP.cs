@@ -46,7 +46,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }
@@ -76,7 +76,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }
@@ -171,7 +171,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }
@@ -378,7 +378,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 }
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 if (dbTrans != null)
                 {
@@ -455,7 +455,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }
@@ -529,7 +529,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }
@@ -592,7 +592,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }
@@ -656,7 +656,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }
@@ -673,16 +673,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// <summary>
         /// Sends every rider row to the save procedure, with no regard to row status. Blank or null
         /// cells become DBNull. "RideID" decides between update and insert on the database side.
-        /// The column name "Year Upto" contains a space and must match the grid table exactly. The
-        /// counter only counts rows and is never returned.
+        /// The column name "Year Upto" contains a space and must match the grid table exactly.
         /// </summary>
         private void SaveRiderInfo(int quotationID, DataTable rideDat, IDbTransaction trans)
         {
             string procedureName = "";
 
             IDbDataParameter[] dbParams = null;
-
-            int retVal = 0;
 
             try
             {
@@ -697,8 +694,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 foreach (DataRow dr in rideDat.Rows)
                 {
-                    retVal = retVal + 1;
-
                     dbParams[0].Value = quotationID;
 
                     // A DataRow cell is never C# null; an empty cell is DBNull. Convert.ToString
@@ -746,7 +741,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }
@@ -790,7 +785,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 throw;
             }
-            catch (System.Data.OleDb.OleDbException oleEx)
+            catch (System.Data.OleDb.OleDbException)
             {
                 throw;
             }

@@ -2049,16 +2049,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			// No transaction is started in this method, so trans stays null and the Rollback
 			// branches below never run.
 			IDbTransaction trans		= null;
-			IDbConnection conn			= null;
 			int cust_qutnid				= 0;
 
 			try
 			{
-				// The dataset is never filled or read.
-				DataSet dstemp = null;
-
-				dstemp =  new DataSet();
-
 				// The return value is the affected-row count from ExecuteNonQuery, not an ID. The
 				// riskid is sent quoted, as '3' for riskid 3.
 				cust_qutnid =  dataLibrary.ExecuteNonQuery(CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spUpdateUserRiskProfiler " + ToSqlLiteral(MembId) +",'" + riskid +"'");

@@ -133,7 +133,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 				// The procedure must return at least three result sets in this order; fewer makes
 				// the renaming below throw, and the names are what the save path relies on.
-				dsData = dataLib.ExecuteDataset(CommandType.Text, sql.ToString());
+				dsData = dataLib.ExecuteDataset(CommandType.Text, sql);
 
 				// These names drive the DataType letter chosen in SaveQuotationDetail, so renaming
 				// them here breaks the save path.
@@ -165,7 +165,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		internal bool DeleteMasterDetail(object profileID)
 		{
 			// The delete runs without an explicit transaction.
-			IDbConnection conn = null;
 			string sp = "";
 			bool deleted = false;
 

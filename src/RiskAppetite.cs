@@ -82,7 +82,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				trans.Commit();
 				// Set only after commit; errors are rethrown, so false is never actually returned.
 				blnSaved = true;
-			}catch(SqlException sqlErr)
+			}catch(SqlException)
 			{
 				if(trans != null)
 				{
@@ -90,7 +90,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				}
 				throw;
 			}
-			catch(OleDbException oleErr)
+			catch(OleDbException)
 			{
 				if(trans != null)
 				{
@@ -99,7 +99,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 				throw;
 			}
-			catch(System.Exception err)
+			catch(System.Exception)
 			{
 				if(trans != null)
 				{
@@ -138,15 +138,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				sp = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRiskAppetiteGet";
 				dtTable = dataLibrary.GetDataTable("Execute " + sp);
 			}
-			catch(SqlException sqlErr)
+			catch(SqlException)
 			{
 				throw;
 			}
-			catch(OleDbException oleErr)
+			catch(OleDbException)
 			{
 				throw;
 			}
-			catch(System.Exception err)
+			catch(System.Exception)
 			{
 				throw;
 			}

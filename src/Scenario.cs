@@ -76,15 +76,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				dtTable.TableName = "PerformanceData";
 				dsData.Tables.Add(dtTable);
 			}
-			catch(SqlException sqlErr)
+			catch(SqlException)
 			{
 				throw;
 			}
-			catch(OleDbException oleErr)
+			catch(OleDbException)
 			{
 				throw;
 			}
-			catch(System.Exception err)
+			catch(System.Exception)
 			{
 				throw;
 			}
@@ -111,15 +111,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				// As with quotations, an unknown ID yields an empty detached row rather than null.
 				row = dt.Rows.Count >= 1 ? dt.Rows[0] : dt.NewRow();
 			}
-			catch(SqlException sqlErr)
+			catch(SqlException)
 			{
 				throw;
 			}
-			catch(OleDbException oleErr)
+			catch(OleDbException)
 			{
 				throw;
 			}
-			catch(System.Exception err)
+			catch(System.Exception)
 			{
 				throw;
 			}
@@ -212,19 +212,19 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			{
 				throw;
 			}
-			catch(SqlException sqlErr)
+			catch(SqlException)
 			{
 				if (trans != null)
 					trans.Rollback();
 				throw;
 			}
-			catch(OleDbException oleErr)
+			catch(OleDbException)
 			{
 				if (trans != null)
 					trans.Rollback();
 				throw;
 			}
-			catch(System.Exception err)
+			catch(System.Exception)
 			{
 				if (trans != null)
 					trans.Rollback();
@@ -311,15 +311,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 					dataLibrary.ExecuteNonQuery(trans, CommandType.StoredProcedure, sp, prmSP);					
 				}			
 			}
-			catch(SqlException sqlErr)
+			catch(SqlException)
 			{
 				throw;
 			}
-			catch(OleDbException oleErr)
+			catch(OleDbException)
 			{
 				throw;
 			}
-			catch(System.Exception err)
+			catch(System.Exception)
 			{
 				throw;
 			}
@@ -352,15 +352,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				dtKeyColumns = dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) 
 					+ "." + DBSettings.DBObjectOwner + ".spScenarioGetKeyRows '" + orderBy + "'");
 			}
-			catch(SqlException sqlErr)
+			catch(SqlException)
 			{
 				throw;
 			}
-			catch(OleDbException oleErr)
+			catch(OleDbException)
 			{
 				throw;
 			}
-			catch(System.Exception err)
+			catch(System.Exception)
 			{
 				throw;
 			}
@@ -421,19 +421,19 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			{
 				throw;
 			}
-			catch(SqlException sqlErr)
+			catch(SqlException)
 			{
 				if (trans != null)
 					trans.Rollback();
 				throw;
 			}
-			catch(OleDbException oleErr)
+			catch(OleDbException)
 			{
 				if (trans != null)
 					trans.Rollback();
 				throw;
 			}
-			catch(System.Exception err)
+			catch(System.Exception)
 			{
 				if (trans != null)
 					trans.Rollback();

@@ -216,8 +216,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     parameters[4].Value = param.Item("UserID").Value;
 
 
-                    ds = new DataSet();
-
 
                     ds = dataLibrary.ExecuteDataset(CommandType.StoredProcedure,sSPName, parameters);
                 }

@@ -40,7 +40,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             DataTable dtQuotations = null;
             try
             {
-                dtQuotations = new DataTable();
                 dtQuotations = dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGetCWPData");
 
                 return dtQuotations;
@@ -92,7 +91,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             DataTable dtScenarioDetails = null;
             try
             {
-                dtScenarioDetails = new DataTable();
                 dtScenarioDetails = dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGetCWPData " + scenID);
 
                 return dtScenarioDetails;
@@ -201,7 +199,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     dsCWPData.Tables.Add(dtCWPRule);
                 } else {
                     storedProcName = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".[spGetCWPProcessData]";
-                    dsCWPData = new DataSet();
                     dsCWPData = dataLibrary.ExecuteDataset(System.Data.CommandType.StoredProcedure, storedProcName, arrSqlParams);
                 }
 

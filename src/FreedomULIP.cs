@@ -37,7 +37,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
             try
             {
-                dt = new DataTable();
                 // The last argument, 1, is passed only here and not in the list call below. It
                 // separates a single-quotation fetch from the full list.
                 dt = dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spFRUlipQuotationListGet 2," + Convert.ToInt32(quotationID) + ",1");
@@ -69,7 +68,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
             try
             {
-                dt = new DataTable();
                 dt = dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spFRUlipQuotationListGet 2");
             }
             catch (SqlException)

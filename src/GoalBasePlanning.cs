@@ -44,8 +44,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		
 			try
 			{
-				dtPlanMast =  new DataTable();
-
 				dtPlanMast =  dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGoalPlanMastGet " + ToSqlLiteral(planID));
 
 				// When no plan matches, a blank row built from the returned schema is handed back
@@ -93,8 +91,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 			try
 			{
-				dsPlanDetails =  new DataSet();
-
 				dsPlanDetails =  dataLibrary.ExecuteDataset(CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGoalPlanDetails " + ToSqlLiteral(planID));
 
 				// These names are assigned by result-set position, so the procedure must return at
@@ -150,8 +146,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 			try
 			{
-				dsPlanDetails =  new DataSet();
-
 				dsPlanDetails =  dataLibrary.ExecuteDataset(CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spCustomizedGoalPlanDetails " + ToSqlLiteral(planID));
 
 				// The names depend on the order of the five result sets from
@@ -516,8 +510,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 			try
 			{
-				dsPlanDetails =  new DataSet();
-
 				dsPlanDetails =  dataLibrary.ExecuteDataset(CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spUltraTarangPlanDetails " + ToSqlLiteral(planID));
 
 				// The names depend on the order of the result sets; InvePlanning is the table name
@@ -1909,8 +1901,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 						
 			try
 			{
-				dtFundDetails =  new DataTable();
-
 				// This does not dispose dataLibrary, so the instance stays usable after this
 				// lookup.
 				dtFundDetails =  dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spFundDetailsGet " + ToSqlLiteral(fundID));
@@ -1983,8 +1973,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 			try
 			{
-				dtRRFundDetails =  new DataTable();
-				
 				// Like GetFundDetails, this leaves dataLibrary undisposed.
 				dtRRFundDetails =  dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spModelFolioFundDetailsGet " + ToSqlLiteral(ModeID));
 			
@@ -2012,8 +2000,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 						
 			try
 			{
-				dtRiskDetails =  new DataTable();
-
 				dtRiskDetails =  dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spRISKPROFILEGet " + ToSqlLiteral(qustnID));
 
 				// An unknown question ID gives a blank row with the result schema, not null.
@@ -2101,8 +2087,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		{
 			System.Data.DataSet dsExist = null; 
 
-			dsExist =  new DataSet();
-				
 			try
 			{
 				dsExist =  dataLibrary.ExecuteDataset(CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGetExistingDataforGoal " + ToSqlLiteral(MembId));
@@ -2148,8 +2132,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
             try
             {
-                dtRRFundDetails = new DataTable();
-
                 // IsSIP is concatenated with bool.ToString, so the procedure receives the word
                 // True or False. The string is not a quoted literal.
                 dtRRFundDetails = dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spModelBSEFolioFundDetailsGet " + ToSqlLiteral(ModeID) + "," + ToSqlLiteral(Type) + "," + IsSIP);

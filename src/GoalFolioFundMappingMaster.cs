@@ -276,8 +276,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
             try
             {
-                ds = new DataSet();
-
                 ds = dataLibrary.ExecuteDataset(CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spFolioFundDetailsGet " + Convert.ToInt32(planID) + "," + scenID);
                 ds.Tables[0].TableName = "ExistMappInvInMF";
                 ds.Tables[1].TableName = "ExistMappInvInLifeInsurance";

@@ -182,7 +182,6 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     objParam[1].Value = objParameters.Item("pageSize").Value;
                     objParam[2] = new SqlParameter("@currentPage", SqlDbType.Int);
                     objParam[2].Value = objParameters.Item("currentPage").Value;
-                    ds = new DataSet();
                     ds = dataLibrary.ExecuteDataset(CommandType.StoredProcedure, commandText, objParam);
                 }
             }

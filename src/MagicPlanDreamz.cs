@@ -70,8 +70,6 @@ namespace
 
             try
             {
-                quotation = new DataTable();
-
                 // ToIdLiteral turns a numeric ID into an invariant-culture literal, for example
                 // 12345 becomes "12345". A null, DBNull or blank ID is passed through as text, so
                 // the procedure is then called with no usable ID.
@@ -113,8 +111,6 @@ namespace
 
             try
             {
-                quotation = new DataTable();
-
                 quotation =
                     dataLibrary.
                         GetDataTable(

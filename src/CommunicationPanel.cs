@@ -41,20 +41,20 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         public System.Data.DataRow GetMasterRow(object primaryKey)
         {
             DataRow dr = null;
-            DataTable ds;
+            DataTable dt;
             try
             {
-                ds = dataLibrary.GetDataTable("Execute " + Shared.VMGold.DBSettings.AppDBName(dataLibrary.DBInUse) + "." + 
+                dt = dataLibrary.GetDataTable("Execute " + Shared.VMGold.DBSettings.AppDBName(dataLibrary.DBInUse) + "." + 
                                                 Shared.VMGold.DBSettings.DBObjectOwner + 
                                                 ".spLeadQueryMastGetRow " + Convert.ToInt32(primaryKey));
 
-                if (ds.Rows.Count >= 1)
+                if (dt.Rows.Count >= 1)
                 {
-                    dr = ds.Rows[0];
+                    dr = dt.Rows[0];
                 }
                 else
                 {
-                    dr = ds.NewRow();
+                    dr = dt.NewRow();
                 }
             }
             catch (SqlException)

@@ -398,7 +398,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         {
             DataRow[] arrCWPRules = null;
             string storedProcNameRule = string.Empty;
-            IDbDataParameter[] arrARules = null;
+            IDbDataParameter[] arrRuleParams = null;
             try
             {
                 // All stored rules are deleted first, so every row not marked deleted is written
@@ -408,12 +408,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 arrCWPRules = cwpWithRulesData.Select();
                 storedProcNameRule = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".[spCWPDetaSave]";
-                arrARules = new IDbDataParameter[5];
-                arrARules[0] = new SqlParameter("@poliKey", SqlDbType.Int);
-                arrARules[1] = new SqlParameter("@withDrawalDate", SqlDbType.VarChar, 50);
-                arrARules[2] = new SqlParameter("@quotNo", SqlDbType.VarChar, 200);
-                arrARules[3] = new SqlParameter("@cwpID", SqlDbType.Int);
-                arrARules[4] = new SqlParameter("@cwpWithDrawalRuleID", SqlDbType.Int);
+                arrRuleParams = new IDbDataParameter[5];
+                arrRuleParams[0] = new SqlParameter("@poliKey", SqlDbType.Int);
+                arrRuleParams[1] = new SqlParameter("@withDrawalDate", SqlDbType.VarChar, 50);
+                arrRuleParams[2] = new SqlParameter("@quotNo", SqlDbType.VarChar, 200);
+                arrRuleParams[3] = new SqlParameter("@cwpID", SqlDbType.Int);
+                arrRuleParams[4] = new SqlParameter("@cwpWithDrawalRuleID", SqlDbType.Int);
                 // The parameter objects are reused across rows, so every value is set again each
                 // pass.
                 foreach (DataRow dr in arrCWPRules)
@@ -422,15 +422,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     // too; only rows marked deleted are left out.
                     if (Convert.ToByte(dr["RowStatus"]) != Convert.ToByte(RowStatus.Deleted))
                     {
-                        arrARules[0].Value = dr["PoliKey"];
-                        arrARules[1].Value = dr["Withdrawal Date"];
-                        arrARules[2].Value = dr["Quotation No"];
+                        arrRuleParams[0].Value = dr["PoliKey"];
+                        arrRuleParams[1].Value = dr["Withdrawal Date"];
+                        arrRuleParams[2].Value = dr["Quotation No"];
                         // The plan ID from the master save is used instead of any ID in the row,
                         // keeping every rule under this plan.
-                        arrARules[3].Value = cwpID;
-                        arrARules[4].Value = dr["CWPWithDrawalRuleID"];
+                        arrRuleParams[3].Value = cwpID;
+                        arrRuleParams[4].Value = dr["CWPWithDrawalRuleID"];
 
-                        dataLibrary.ExecuteNonQuery(trans, System.Data.CommandType.StoredProcedure, storedProcNameRule, arrARules);
+                        dataLibrary.ExecuteNonQuery(trans, System.Data.CommandType.StoredProcedure, storedProcNameRule, arrRuleParams);
                     }
                 }
             } catch (SqlException) {
@@ -440,7 +440,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             } catch {
                 throw;
             } finally {
-                arrARules = null;
+                arrRuleParams = null;
             }
 
         } 

@@ -673,7 +673,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// cells become DBNull. "RideID" decides between update and insert on the database side.
         /// The column name "Year Upto" contains a space and must match the grid table exactly.
         /// </summary>
-        private void SaveRiderInfo(int quotationID, DataTable rideDat, IDbTransaction trans)
+        private void SaveRiderInfo(int quotationID, DataTable riderData, IDbTransaction trans)
         {
             string procedureName = "";
 
@@ -690,7 +690,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                 dbParams[3] = new SqlParameter("@yearUpto", SqlDbType.Int);
                 dbParams[4] = new SqlParameter("@rideID", SqlDbType.Int);
 
-                foreach (DataRow dr in rideDat.Rows)
+                foreach (DataRow dr in riderData.Rows)
                 {
                     dbParams[0].Value = quotationID;
 

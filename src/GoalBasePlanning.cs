@@ -2035,15 +2035,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			// No transaction is started in this method, so trans stays null and the Rollback
 			// branches below never run.
 			IDbTransaction trans		= null;
-			int cust_qutnid				= 0;
+			int affectedRows				= 0;
 
 			try
 			{
 				// The return value is the affected-row count from ExecuteNonQuery, not an ID. The
 				// riskid is sent quoted, as '3' for riskid 3.
-				cust_qutnid =  dataLibrary.ExecuteNonQuery(CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spUpdateUserRiskProfiler " + ToSqlLiteral(MembId) +",'" + riskid +"'");
+				affectedRows =  dataLibrary.ExecuteNonQuery(CommandType.Text, "Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spUpdateUserRiskProfiler " + ToSqlLiteral(MembId) +",'" + riskid +"'");
 
-				return cust_qutnid;
+				return affectedRows;
 			}
 				//for any reason if exception is thrown, Rollback the transaction and 
 				//throw it to the caller.

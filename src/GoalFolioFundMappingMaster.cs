@@ -45,12 +45,12 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public int SaveUltraTarangPlanMast(DataRow quotationRow, DataSet quotationDetailData)
         {
-            GoalBasePlanning objGoalFolioFundMapping = null;
+            GoalBasePlanning objGoalBasePlanning = null;
             try
             {
-                objGoalFolioFundMapping = new GoalBasePlanning(dataLibrary);
+                objGoalBasePlanning = new GoalBasePlanning(dataLibrary);
 
-                return objGoalFolioFundMapping.SaveUltraTarangPlanMast(quotationRow, quotationDetailData);
+                return objGoalBasePlanning.SaveUltraTarangPlanMast(quotationRow, quotationDetailData);
             }
             catch
             {
@@ -58,17 +58,17 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                objGoalFolioFundMapping = null;
+                objGoalBasePlanning = null;
             }
         }
         public DataSet GetUltraDetailData(object quotationID)
         {
-            GoalBasePlanning objGoalFolioFundMapping = null;
+            GoalBasePlanning objGoalBasePlanning = null;
             try
             {
-                objGoalFolioFundMapping = new GoalBasePlanning(dataLibrary);
+                objGoalBasePlanning = new GoalBasePlanning(dataLibrary);
 
-                return objGoalFolioFundMapping.GetUltraDetailData(quotationID);
+                return objGoalBasePlanning.GetUltraDetailData(quotationID);
             }
             catch
             {
@@ -76,7 +76,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                objGoalFolioFundMapping = null;
+                objGoalBasePlanning = null;
             }
         }
 
@@ -88,11 +88,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public DataSet GetDetailDataCS(object quotationID, int scenID)
         {
-            GoalBasePlanning objGoalFolioFundMapping = null;
+            GoalBasePlanning objGoalBasePlanning = null;
             try
             {
-                objGoalFolioFundMapping = new GoalBasePlanning(dataLibrary);
-                return objGoalFolioFundMapping.GetDetailDataCS(quotationID,scenID);
+                objGoalBasePlanning = new GoalBasePlanning(dataLibrary);
+                return objGoalBasePlanning.GetDetailDataCS(quotationID,scenID);
             }
             catch
             {
@@ -100,7 +100,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                objGoalFolioFundMapping = null;
+                objGoalBasePlanning = null;
             }
         }
 
@@ -129,11 +129,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         public int SaveUserRiskProfileDetail(object MembID, int RiskID)
         {
-            GoalBasePlanning objGoalFolioFundMapping = null;
+            GoalBasePlanning objGoalBasePlanning = null;
             try
             {
-                objGoalFolioFundMapping = new GoalBasePlanning(dataLibrary);
-                return objGoalFolioFundMapping.SaveUserRiskProfileDetail(MembID, RiskID);
+                objGoalBasePlanning = new GoalBasePlanning(dataLibrary);
+                return objGoalBasePlanning.SaveUserRiskProfileDetail(MembID, RiskID);
             }
             catch
             {
@@ -141,7 +141,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                objGoalFolioFundMapping = null;
+                objGoalBasePlanning = null;
             }
         }
 
@@ -310,13 +310,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         private void SaveFundFolioDetails(DataTable goalFolioFundDetails, int planID, IDbTransaction trans)
         {
-            string SPWithParam = "";
+            string spName = "";
             IDbDataParameter[] param = null;
           
             try
             {                
                 
-                SPWithParam = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGoalSchemMappSave";
+                spName = DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spGoalSchemMappSave";
                 param = new IDbDataParameter[4];
                 param[0] = new SqlParameter("@PlanID", SqlDbType.Int);
                 param[1] = new SqlParameter("@FoliID", SqlDbType.Int);
@@ -328,7 +328,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     param[1].Value = row["FoliID"];
                     param[2].Value = row["Investtypeid"];
                     param[3].Value = row["Investtype"];
-                    dataLibrary.ExecuteNonQuery(trans, CommandType.StoredProcedure, SPWithParam, param);
+                    dataLibrary.ExecuteNonQuery(trans, CommandType.StoredProcedure, spName, param);
                 }
 
 

@@ -65,10 +65,10 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             string whereConditionC = string.Empty;
             string leadQueryID = string.Empty;            
 
-            bool nmlLhdQuery = false;
+            bool isFired = false;
             bool isLead = false;
 
-            bool IsFamiLevel = false;
+            bool isFamiLevel = false;
 
             DataTable dt = null;
             int prodID=0;
@@ -111,11 +111,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                     whereConditionS = Convert.ToString(objParameters.Item("SimpleQuery").Value);
                     whereConditionM = Convert.ToString(objParameters.Item("MediumQuery").Value);
                     whereConditionC = Convert.ToString(objParameters.Item("ComplexQuery").Value);
-                    nmlLhdQuery = Convert.ToBoolean(Convert.ToInt32(objParameters.Item("QueryFire").Value));
+                    isFired = Convert.ToBoolean(Convert.ToInt32(objParameters.Item("QueryFire").Value));
 
-                    IsFamiLevel = Convert.ToBoolean(Convert.ToInt32(objParameters.Item("IsFamiLevel").Value));
+                    isFamiLevel = Convert.ToBoolean(Convert.ToInt32(objParameters.Item("IsFamiLevel").Value));
 
-                    if (!nmlLhdQuery)
+                    if (!isFired)
                     {
 
                         // first time query run so lets clear the value of this query_id in respective query tables                    
@@ -152,7 +152,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
                             objParam[1] = new SqlParameter("@QueryID", SqlDbType.Int);
                             objParam[1].Value = Convert.ToInt32(leadQueryID);
                             objParam[2] = new SqlParameter("@IsFamiLeve", SqlDbType.Bit);
-                            objParam[2].Value = IsFamiLevel;
+                            objParam[2].Value = isFamiLevel;
                             objParam[3] = new SqlParameter("@WhereCondi", SqlDbType.VarChar, -1);
                             objParam[3].Value = whereConditionM;
 
@@ -342,7 +342,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         {
             string commandText = "";
             object obj = null;
-            bool isDupSchemeFound = false;
+            bool isDuplicate = false;
             IDbDataParameter[] param = null;
             try
             {
@@ -359,11 +359,11 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
                 if (obj != null)
                 {
-                    isDupSchemeFound = true;
+                    isDuplicate = true;
                 }
                 else
                 {
-                    isDupSchemeFound = false;
+                    isDuplicate = false;
                 }
 
             }
@@ -375,7 +375,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             {
                 commandText = "";
             }
-            return isDupSchemeFound;
+            return isDuplicate;
         }
 
         #region private methods

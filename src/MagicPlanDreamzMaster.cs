@@ -38,13 +38,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public DataSet GetDetailData(object quotationID, int scenID)
         {
-            MagicPlanDreamz goalBasePlanningDAL = null;
+            MagicPlanDreamz magicPlanDreamzDAL = null;
 
             try
             {
-                goalBasePlanningDAL = new MagicPlanDreamz(dataLibrary);
+                magicPlanDreamzDAL = new MagicPlanDreamz(dataLibrary);
 
-                return goalBasePlanningDAL.GetDetailData(quotationID, scenID);
+                return magicPlanDreamzDAL.GetDetailData(quotationID, scenID);
             }
             catch
             {
@@ -52,7 +52,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                goalBasePlanningDAL = null;
+                magicPlanDreamzDAL = null;
             }
         }
 
@@ -61,13 +61,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public DataTable GetScenarioDetail(int scenID)
         {
-            MagicPlanDreamz goalBasePlanningDAL = null;
+            MagicPlanDreamz magicPlanDreamzDAL = null;
 
             try
             {
-                goalBasePlanningDAL = new MagicPlanDreamz(dataLibrary);
+                magicPlanDreamzDAL = new MagicPlanDreamz(dataLibrary);
 
-                return goalBasePlanningDAL.GetScenarioDetail(scenID);
+                return magicPlanDreamzDAL.GetScenarioDetail(scenID);
             }
             catch
             {
@@ -75,7 +75,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                goalBasePlanningDAL = null;
+                magicPlanDreamzDAL = null;
             }
         }
 
@@ -86,15 +86,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// <returns>Quotation - Master Data Row.</returns>
         public DataRow GetMasterRow(object quotationID)
         {
-            MagicPlanDreamz goalBasePlanningDAL = null;
+            MagicPlanDreamz magicPlanDreamzDAL = null;
 
             try
             {
-                goalBasePlanningDAL = new MagicPlanDreamz(dataLibrary);
+                magicPlanDreamzDAL = new MagicPlanDreamz(dataLibrary);
 
                 // If the quotation is not found, the result is a new detached row rather than
                 // null.
-                return goalBasePlanningDAL.GetMasterRow(quotationID);
+                return magicPlanDreamzDAL.GetMasterRow(quotationID);
             }
             catch
             {
@@ -102,7 +102,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                goalBasePlanningDAL = null;
+                magicPlanDreamzDAL = null;
             }
         }
 
@@ -119,13 +119,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public DataTable GetData()
         {
-            MagicPlanDreamz goalBasePlanningDAL = null;
+            MagicPlanDreamz magicPlanDreamzDAL = null;
 
             try
             {
-                goalBasePlanningDAL = new MagicPlanDreamz(dataLibrary);
+                magicPlanDreamzDAL = new MagicPlanDreamz(dataLibrary);
 
-                return goalBasePlanningDAL.GetData();
+                return magicPlanDreamzDAL.GetData();
             }
             catch
             {
@@ -133,7 +133,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                goalBasePlanningDAL = null;
+                magicPlanDreamzDAL = null;
             }
         }
 
@@ -145,15 +145,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// <returns>Quotation ID.</returns>
         public int SaveMasterDetail(DataRow quotationRow, DataSet quotationDetailData)
         {
-            MagicPlanDreamz goalBasePlanningDAL = null;
+            MagicPlanDreamz magicPlanDreamzDAL = null;
 
             try
             {
-                goalBasePlanningDAL = new MagicPlanDreamz(dataLibrary);
+                magicPlanDreamzDAL = new MagicPlanDreamz(dataLibrary);
 
                 // The master and all detail tables are saved in one transaction. The DataSet must
                 // contain the table names GetDetailData produces.
-                return goalBasePlanningDAL.SaveMasterDetail(quotationRow, quotationDetailData);
+                return magicPlanDreamzDAL.SaveMasterDetail(quotationRow, quotationDetailData);
             }
             catch
             {
@@ -161,7 +161,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                goalBasePlanningDAL = null;
+                magicPlanDreamzDAL = null;
             }
         }
 
@@ -172,14 +172,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// <returns>True/False.</returns>
         public bool DeleteMasterDetail(object quotationID)
         {
-            MagicPlanDreamz goalBasePlanningDAL = null;
+            MagicPlanDreamz magicPlanDreamzDAL = null;
 
             try
             {
-                goalBasePlanningDAL = new MagicPlanDreamz(dataLibrary);
+                magicPlanDreamzDAL = new MagicPlanDreamz(dataLibrary);
 
                 // Returns true only after a committed delete. Failures throw.
-                return goalBasePlanningDAL.DeleteMasterDetail(quotationID);
+                return magicPlanDreamzDAL.DeleteMasterDetail(quotationID);
             }
             catch
             {
@@ -187,7 +187,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                goalBasePlanningDAL = null;
+                magicPlanDreamzDAL = null;
             }
         }
 
@@ -199,13 +199,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
         /// </summary>
         public bool IsDupQuotation(string quotNumb, int quotID)
         {
-            CommonPreSale goalBasePlanningDAL = null;
+            CommonPreSale commonPreSale = null;
 
             try
             {
-                goalBasePlanningDAL = new CommonPreSale(dataLibrary);
+                commonPreSale = new CommonPreSale(dataLibrary);
 
-                return goalBasePlanningDAL.IsDupQuotation(quotNumb, quotID, 3);
+                return commonPreSale.IsDupQuotation(quotNumb, quotID, 3);
             }
             catch
             {
@@ -213,7 +213,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
             }
             finally
             {
-                goalBasePlanningDAL = null;
+                commonPreSale = null;
             }
         }
     }

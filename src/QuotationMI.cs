@@ -9,7 +9,7 @@ using Bralerio.AppServices.Exception;
 namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 {
 	/// <summary>
-	/// Summary description for Quotation.
+	/// Summary description for QuotationMI.
 	/// </summary>
 	internal class QuotationMI
 	{

@@ -66,16 +66,16 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		/// <returns>Scenario data.</returns>
 		public DataSet GetDetailData(Object scenarioID)
 		{
-			Scenario Scenario = null;
+			Scenario scenario = null;
 			
 			try
 			{
                 // A new Scenario is built on each call so no state is carried between requests.
-                Scenario = new Scenario(dataLibrary);
+                scenario = new Scenario(dataLibrary);
                 
 				// Exceptions from Scenario reach the caller unchanged, because the catch only
 				// rethrows.
-				return Scenario.GetDetailData(scenarioID);
+				return scenario.GetDetailData(scenarioID);
 			}
 			catch
 			{
@@ -83,7 +83,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			}
 			finally
 			{
-				Scenario = null;
+				scenario = null;
 			}
 		}
 
@@ -92,13 +92,13 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		/// <returns>Scenario master row.</returns>
 		public DataRow GetMasterRow(Object scenarioID)
 		{
-			Scenario Scenario = null;
+			Scenario scenario = null;
 			
 			try
 			{
-                Scenario = new Scenario(dataLibrary);
+                scenario = new Scenario(dataLibrary);
                 
-				return Scenario.GetMasterRow(scenarioID);
+				return scenario.GetMasterRow(scenarioID);
 			}
 			catch
 			{
@@ -106,7 +106,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			}
 			finally
 			{
-				Scenario = null;
+				scenario = null;
 			}
 		}
 
@@ -117,15 +117,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		public bool SaveMasterDetail(DataRow ScenarioRow, 
             DataSet scenarioperformanceData)
 		{
-			Scenario Scenario = null;
+			Scenario scenario = null;
 			
 			try
 			{
-                Scenario = new Scenario(dataLibrary);
+                scenario = new Scenario(dataLibrary);
 
 				// Whether the master row and the detail rows are saved together is left to
 				// Scenario; this class only passes both on.
-				return Scenario.SaveMasterDetail(ScenarioRow, 
+				return scenario.SaveMasterDetail(ScenarioRow, 
 					scenarioperformanceData);
 			}
 			catch (Bralerio.AppServices.Exception.Exception)
@@ -138,7 +138,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			}
 			finally
 			{
-				Scenario = null;
+				scenario = null;
 			}
 		}
 
@@ -148,14 +148,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		/// <returns>DataTable.</returns>
 		public DataTable GetMasterKeyData(string sortColumn)
 		{
-			Scenario Scenario = null;
+			Scenario scenario = null;
 			
 			try
 			{
-                Scenario = new Scenario(dataLibrary);
+                scenario = new Scenario(dataLibrary);
 
 				// The sort column is passed through as given and is not checked here.
-				return Scenario.GetMasterKeyData(sortColumn);
+				return scenario.GetMasterKeyData(sortColumn);
 			}
 			catch
 			{
@@ -163,7 +163,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			}
 			finally
 			{
-				Scenario = null;
+				scenario = null;
 			}
 		}
 
@@ -173,15 +173,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		/// <returns>True if deleted.</returns>
 		public bool DeleteMasterDetail(Object scenarioID)
 		{
-			Scenario Scenario = null;
+			Scenario scenario = null;
 			
 			try
 			{
-                Scenario = new Scenario(dataLibrary);
+                scenario = new Scenario(dataLibrary);
 
 				// The return value from Scenario is passed back as it stands, so true means
 				// whatever Scenario reports.
-				return Scenario.DeleteMasterDetail(scenarioID);
+				return scenario.DeleteMasterDetail(scenarioID);
 			}
 			catch
 			{
@@ -189,7 +189,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 			}
 			finally
 			{
-				Scenario = null;
+				scenario = null;
 			}
 		}
 		#endregion

@@ -1031,7 +1031,7 @@ CREATE TABLE dbo.UMCWPMast (
 CREATE TABLE dbo.UMCWPDeta (
   CWPWithDrawalRuleID serial PRIMARY KEY, CWPID integer REFERENCES dbo.UMCWPMast ON DELETE CASCADE,
   PoliKey integer, WithdrawalDate text, QuotNo text);
--- Withdrawals processed for the plans; no job of the layer writes them.
+-- Withdrawals processed for the plans; the layer does not write them.
 CREATE TABLE dbo.UMCWPProcess (
   ProcessRowID serial PRIMARY KEY, CWPProcessID bigint, CWPID integer, ProcessDate timestamp, CustName text,
   Amount numeric, Status text);
@@ -1113,7 +1113,7 @@ END $$;
 
 -- Lead generator and communication panel --------------------------------------------------------
 -- Customers (FamiHeadID: the head of the customer's family, null for a head; RMUserID: the user who
--- serves the customer) and their policies; no job of the layer writes them.
+-- serves the customer) and their policies; the layer does not write them.
 CREATE TABLE dbo.UMCust (CustID serial PRIMARY KEY, CustName text, City text, Age integer, Income integer,
   FamiHeadID integer, RMUserID integer);
 CREATE TABLE dbo.UMPoli (PoliKey serial PRIMARY KEY, CustID integer, ProdID integer, PoliDate timestamp,
@@ -1239,7 +1239,7 @@ BEGIN
   USING queryid, userid, pagesize, currentpage;
 END $$;
 
--- Seed rows of reference data that no job of the layer writes ----------------------------------
+-- Seed rows of reference data that the layer does not write ------------------------------------
 INSERT INTO dbo.UMRiskAppe (RiskAppeDesc, Equity, Balanced, Debt) VALUES
   ('Conservative', 20, 30, 50), ('Moderate', 50, 30, 20), ('Aggressive', 80, 10, 10);
 INSERT INTO dbo.UMFund (FundName, FundCate) VALUES

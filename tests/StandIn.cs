@@ -20,7 +20,7 @@ namespace Backend.Tests
 			return new DataLib(StandInFactory.Instance, connectionString, "VMGold");
 		}
 
-		/// <summary>Runs SQL on the database to check what a job wrote.</summary>
+		/// <summary>Runs SQL on the database to check what a call wrote.</summary>
 		internal static object Scalar(string sql)
 		{
 			using (DataLib dataLib = NewDataLib())

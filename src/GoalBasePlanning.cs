@@ -616,7 +616,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 				SaveInvestmentInGold(dtInvestmentToGoal, planID, trans);
 				SaveInvestmentInStock(dtInvestmentToStock, planID, trans);
 				SaveInvestmentInOther(dtInvestmentToOther, planID, trans);
-				SaveInvestmenPlanning(dtInvestmentPlanning, planID, trans);
+				SaveInvestmentPlanning(dtInvestmentPlanning, planID, trans);
 				SaveGoalInveRecoFutu(dtGoalInveRecoFutuData, planID, trans);
 				// This needs the CustomizedGoalDetails table even for plans without customized
 				// goals. An empty table writes nothing.
@@ -1349,7 +1349,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 		/// This is shared by the goal-plan and insurance-plan saves, and keys each row on the
 		/// planID it is given.
 		/// </summary>
-		private void SaveInvestmenPlanning(DataTable dtInvestmentPlanning, int planID, IDbTransaction trans)
+		private void SaveInvestmentPlanning(DataTable dtInvestmentPlanning, int planID, IDbTransaction trans)
 		{
 			string commandText								= "";
 			IDbDataParameter[] paramSIS						= null;
@@ -1595,7 +1595,7 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 				// Only the InvePlanning table is saved for this kind of plan. Rows with
 				// isUltrataranplan set are told apart from goal-plan rows by that flag.
-				SaveInvestmenPlanning(quotationDetailData.Tables["InvePlanning"], planID, trans);
+				SaveInvestmentPlanning(quotationDetailData.Tables["InvePlanning"], planID, trans);
 																				
 				trans.Commit();
 
@@ -1969,14 +1969,14 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
 		internal DataTable GetModelFolioFundDetails(object ModeID)
 		{
-			DataTable dtRRFundDetails = null;					
+			DataTable dtModelFundDetails = null;					
 
 			try
 			{
 				// Like GetFundDetails, this leaves dataLibrary undisposed.
-				dtRRFundDetails =  dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spModelFolioFundDetailsGet " + ToSqlLiteral(ModeID));
+				dtModelFundDetails =  dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spModelFolioFundDetailsGet " + ToSqlLiteral(ModeID));
 			
-				return dtRRFundDetails;
+				return dtModelFundDetails;
 									
 			}
 			catch(SqlException)
@@ -2128,15 +2128,15 @@ namespace Bralerio.AppServices.DataAccess.SQLServerDAL.VMGold.MF
 
         internal DataTable GetModelBSEFolioFundDetails(object ModeID, string Type, bool IsSIP)
         {
-            DataTable dtRRFundDetails = null;
+            DataTable dtModelFundDetails = null;
 
             try
             {
                 // IsSIP is concatenated with bool.ToString, so the procedure receives the word
                 // True or False. The string is not a quoted literal.
-                dtRRFundDetails = dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spModelBSEFolioFundDetailsGet " + ToSqlLiteral(ModeID) + "," + ToSqlLiteral(Type) + "," + IsSIP);
+                dtModelFundDetails = dataLibrary.GetDataTable("Execute " + DBSettings.AppDBName(dataLibrary.DBInUse) + "." + DBSettings.DBObjectOwner + ".spModelBSEFolioFundDetailsGet " + ToSqlLiteral(ModeID) + "," + ToSqlLiteral(Type) + "," + IsSIP);
 
-                return dtRRFundDetails;
+                return dtModelFundDetails;
 
             }
             catch (SqlException)
